@@ -1,0 +1,297 @@
+using System.Collections.Generic;
+using Bone2D;
+using SoundTimeLinePlayer;
+using Spine.Unity;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+namespace Play
+{
+    /// <summary>
+    /// Each level's scene built in code: the objects, Inspector values and event wiring that the
+    /// level's Unity scene and prefabs hold, in the names the scripts look up. Screen and world share
+    /// units: the screen spans about x -10 to 10 and y -6 to 6.
+    /// </summary>
+    public static class Scenes
+    {
+        static List<GameObject> toActivate;
+
+        /// <summary>Builds level N with every root inactive; returns the roots to activate (GameView waits for StartGame).</summary>
+        public static List<GameObject> Build(int level)
+        {
+            toActivate = new List<GameObject>();
+            switch (level)
+            {
+                case 1: Level1(); break;
+            }
+            return toActivate;
+        }
+
+        #region Level 1
+
+        static void Level1()
+        {
+            var pm = PageManager<Level1.LevelPageManager>();
+            var view = View<Level1.GameViewController>(pm);
+            var ui = UI<Level1.GameUIController>(pm);
+            Transform bar = ui.transform.Find("FirstBar");
+
+            var emma = Add<Armature>(view.container, "emma", 2, 0);
+            emma.animations = new[] { "dance1", "dance2", "dance3", "dance4", "dance5", "idle" };
+            view.mainArmature = emma;
+            Slot(emma, "clothes_0", 4, 0);
+            Slot(emma, "dress_0", 4, 0);
+            foreach (var sleeve in new[] { "sleeveL_0", "sleeveL_1_2", "sleeveR_0", "sleeveR_1_2" }) Slot(emma, sleeve, 3);
+            Slot(emma, "shoesL_0", 4, 0);
+            Slot(emma, "shoesR_0", 4, 0);
+            Slot(emma, "ball_1", 1);
+            Slot(emma, "ball_2", 1);
+            Target(emma, "ClothTarget", 0, 1);
+            Target(emma, "DressTarget", 0, -1);
+            Target(emma, "ShoeTarget", 0, -3.5f);
+            Target(emma, "BallTarget", 2.5f, 0);
+
+            view.startStory = Story<Level1.LevelStartStory>(view, "StartStory", "emma", ("1", "Vo/01", 2), ("2", "Vo/02", 2), ("3", "Vo/03", 2));
+            view.finishStory = Story<Level1.LevelFinishStory>(view, "FinishStory", "emma", ("25", "fly", 2), ("26", "bee", 2), ("27", "Vo/26", 2));
+            view.finishStory.enabled = false;
+            view.finishStory.transform.localScale = Vector3.zero;
+
+            var dance = Add<DanceController>(view, "Dance");
+            dance.transform.localScale = new Vector3(1, 0, 1);
+            Go(dance, "Miss", 0, 0, 0);
+            Add<Image>(Go(dance, "Progress", 0, 5), "bar").fillAmount = 0;
+            var btn = Go(dance, "btn", 0, 0, 0);
+            Image(btn, "touch", 0, 0, 100, 100).gameObject.AddComponent<SpriteTouch>();
+            Add<ParticleSystem>(btn, "particle");
+            Wire(btn.GetComponentInChildren<SpriteTouch>(true).onDown, dance, "OnBtnTouch", btn.GetComponentInChildren<SpriteTouch>(true));
+            Go(dance, "BtnGroup", 0, 0, 0.01f);
+            view.danceController = dance;
+            view.DanceFinishParticle = Add<ParticleSystem>(view, "DanceFinishParticle");
+
+            Wire(Tool(bar, "ClothTool", 0, 4, "ClothTarget").onHover, view, "OnTool1ClothHover");
+            Wire(Tool(bar, "DressTool", 0, 2, "DressTarget").onHover, view, "OnTool2DressHover");
+            Wire(Tool(bar, "ShoeTool", 0, 0, "ShoeTarget").onHover, view, "OnTool3ShoeHover");
+            var ball = Tool(bar, "BallTool", 0, -2, "BallTarget");
+            Wire(ball.onHover, view, "OnTool4BallHover");
+            Wire(ball.onClick, view, "OnTool4BallClick");
+            Lock(ball);
+            var danceTool = Tool(bar, "DanceTool", 0, -4);
+            danceTool.GetComponent<UIToolCompleteCheck>().clickTool = true;
+            Wire(danceTool.onHover, view, "OnTool5DanceHover");
+            Wire(danceTool.onClick, view, "OnTool5DanceClick");
+            Lock(danceTool);
+
+            Page(ui, view, "OnChangeCloth", "OnClothConfirmed", 3);
+            Page(ui, view, "OnChangeDress", "OnDressConfirmed", 3);
+            Page(ui, view, "OnChangeShoe", "OnShoeConfirmed", 3);
+            BallPopup();
+        }
+
+        /// <summary>The PopUps/BallPopup prefab: tape, rope, scissor, comb and spray around the ball.</summary>
+        static void BallPopup()
+        {
+            var popup = Popup<BallPopup>("BallPopup");
+            popup.ToolGroup = Go(popup, "ToolGroup", -7, 0).transform;
+            string[] hovers = { "OnTapeHover", "OnRopeHover", "OnScissorHover", "OnCombHover", "OnTool5Hover" };
+            string[] targets = { "TapeTarget", "RopeTarget", "ScissorTarget", "combTarget", "SprayTarget" };
+            for (int i = 0; i < 5; i++)
+            {
+                var tool = Tool(popup.ToolGroup, "tool" + (i + 1), 0, 4 - 2 * i, targets[i]);
+                Wire(tool.onHover, popup, hovers[i]);
+            }
+            popup.ToolGroup.Find("tool1").GetComponent<UIToolCompleteCheck>().touchEnable = true;
+            popup.ToolGroup.Find("tool4").GetComponent<CollisionTriggerTool>().toolType = CollisionTriggerTool.ToolType.Rub;
+            Add<ParticleSystem>(popup.ToolGroup.Find("tool5"), "spray");
+
+            var slots = Go(popup, "slots", 2, 0);
+            popup.TapeSlot1 = Add<Slot>(slots, "tape_1", -2, 3);
+            popup.Touch1 = TapTouch(popup.TapeSlot1, "Touch1", 0, 0, popup, "OnTapeTouch", true);
+            popup.Touch1.gameObject.SetActive(false);
+            Target(popup.TapeSlot1, "TapeTarget", 0, 0);
+            popup.TapeSlot2 = Add<Slot>(slots, "tape_2", 2, 3);
+            popup.Touch2 = TapTouch(popup.TapeSlot2, "Touch2", 0, 0, popup, "OnTapeTouch", true);
+            for (int i = 0; i < 9; i++)
+            {
+                popup.RopeSlots[i] = Add<Slot>(slots, "rope_" + i);
+                Go(popup.RopeSlots[i], "rope_" + i + "_0").SetActive(i == 0);
+            }
+            popup.BallSlot = Slot(popup, "ball", 4);
+            Target(popup, "RopeTarget", 0, 1);
+            Target(popup, "ScissorTarget", 4, 1);
+            popup.RopeTouch = TapTouch(popup, "RopeTouch", 2, -1, popup, "OnTapeTouch", false);
+            popup.Rope2Touch = TapTouch(popup, "Rope2Touch", 4, -1, popup, "OnRope2Touch", false);
+            Target(Image(popup, "BallImage", 0, -3, 2, 2, false), "combTarget", 0, 0);
+            Target(popup, "SprayTarget", 4, -3);
+            popup.Line = Go(popup, "Line");
+            popup.Line.SetActive(false);
+            PopupTips(popup, out popup.handClickTip, out popup.handUITip, out popup.smallParticle, out popup.doneParticle);
+        }
+
+        #endregion
+
+        #region Shared parts
+
+        static T PageManager<T>() where T : GamePageManager
+        {
+            Root("Main Camera").AddComponent<Camera>();
+            var pm = Root("LevelPageManager").AddComponent<T>();
+            pm.quanpingsmallParticle = Add<ParticleSystem>(pm, "quanpingsmall");
+            pm.quanpingBigParticle = Add<ParticleSystem>(pm, "quanpingBig");
+            pm.randomSounds = new[] { "UI/good", "UI/great", "UI/perfect" };
+            return pm;
+        }
+
+        /// <summary>The view's root, GameView, stays inactive until the level starts.</summary>
+        static T View<T>(GamePageManager pm) where T : BaseGameViewController
+        {
+            var view = Root("GameView", false).AddComponent<T>();
+            view.container = Go(view, "Container").transform;
+            view.bg = Add<SpriteRenderer>(view, "bg").transform;
+            pm.baseGameViewController = view;
+            return view;
+        }
+
+        /// <summary>The canvas: bars, book button, tips, progress indicator, then the layers that cover the rest.</summary>
+        static T UI<T>(GamePageManager pm) where T : BaseGameUIController
+        {
+            var ui = Root("GameUI").AddComponent<T>();
+            ui.gameObject.AddComponent<Canvas>();
+            Go(ui, "FirstBar", -8.5f, 0);
+            Go(ui, "SecondBar", 0, -5, 0);
+            Lock(Image(ui, "BookBtn", 8.5f, 5));
+            var progress = Add<ProgressIndicator>(ui, "ProgressIndicator", 0, 5);
+            progress.bar = Image(progress, "bar", 0, 0, 4, 0.5f, false);
+            Image(ui, "HandClickTip", 0, 0, 1, 1, false).gameObject.SetActive(false);
+            Image(ui, "HandTip", 0, 0, 1, 1, false).gameObject.SetActive(false);
+            Image(ui, "LeftBlockLayer", -8.5f, 0, 3, 12).gameObject.SetActive(false);
+            Image(ui, "SceneLock", 0, 0, 20, 12).gameObject.SetActive(false);
+            Image(ui, "BlockLayer2", 0, 0, 20, 12).gameObject.SetActive(false);
+            pm.baseGameUIController = ui;
+            return ui;
+        }
+
+        /// <summary>A tool of a bar: usable by drag (or click) once its touch is enabled.</summary>
+        static CollisionTriggerTool Tool(Component bar, string name, float x, float y, params string[] targets)
+        {
+            var image = Image(bar, name, x, y);
+            image.gameObject.AddComponent<UIToolCompleteCheck>();
+            image.gameObject.AddComponent<UGUIDrag>();
+            var tool = image.gameObject.AddComponent<CollisionTriggerTool>();
+            tool.targetNames = targets;
+            return tool;
+        }
+
+        /// <summary>A second-bar page: choices that call the view's change method with themselves, and a confirm button.</summary>
+        static Transform Page(BaseGameUIController ui, Object view, string change, string confirm, int choices, bool swatches = false)
+        {
+            var page = Go(ui.transform.Find("SecondBar"), "page" + ui.transform.Find("SecondBar").childCount);
+            for (int i = 0; i < choices; i++)
+            {
+                var choice = Image(page, "choice" + i, -6 + 2 * i, 0);
+                if (swatches)
+                {
+                    Image(choice, "bg", 0, 0, 1.5f, 1.5f, false);
+                    Image(choice, "swatch", 0, 0, 1, 1, false).sprite = Resources.Load<Sprite>("swatch/" + change + i);
+                }
+                Wire(choice.gameObject.AddComponent<SpriteTouch>().onDown, view, change, choice.gameObject);
+                if (i == choices - 1) Lock(choice);
+            }
+            var done = Image(page, "confirm", 6, 0).gameObject.AddComponent<SpriteTouch>();
+            Wire(done.onDown, ui, "HideSecondBar");
+            Wire(done.onDown, view, confirm);
+            return page.transform;
+        }
+
+        /// <summary>A popup prefab, registered as PopUps/NAME; its full-screen image takes the touches meant for what lies below.</summary>
+        static T Popup<T>(string name) where T : BasePopUp
+        {
+            var root = new GameObject(name);
+            Resources.Register("PopUps/" + name, root);
+            ((RectTransform)root.transform).sizeDelta = new Vector2(20, 12);
+            root.AddComponent<Image>();
+            var popup = root.AddComponent<T>();
+            Wire(Image(popup, "CloseBtn", 8.5f, 5, 1, 1).gameObject.AddComponent<SpriteTouch>().onDown, popup, "Close");
+            return popup;
+        }
+
+        static void PopupTips(Component popup, out RectTransform handClickTip, out RectTransform handUITip, out ParticleSystem smallParticle, out ParticleSystem doneParticle)
+        {
+            handClickTip = (RectTransform)Image(popup, "handClickTip", 0, 0, 1, 1, false).transform;
+            handUITip = (RectTransform)Image(popup, "handUITip", 0, 0, 1, 1, false).transform;
+            handClickTip.gameObject.SetActive(false);
+            handUITip.gameObject.SetActive(false);
+            smallParticle = Add<ParticleSystem>(popup, "smallParticle");
+            doneParticle = Add<ParticleSystem>(popup, "doneParticle");
+        }
+
+        /// <summary>A touch that is enabled later, with its hand hint as child 0; withSelf passes the touch to the method.</summary>
+        static SpriteTouch TapTouch(Object parent, string name, float x, float y, Object target, string method, bool withSelf)
+        {
+            var touch = Image(parent, name, x, y).gameObject.AddComponent<SpriteTouch>();
+            touch.touchEnable = false;
+            Image(touch, "hand", 0, 0, 1, 1, false).gameObject.SetActive(false);
+            Wire(touch.onDown, target, method, withSelf ? touch : null);
+            return touch;
+        }
+
+        static void Lock(Component item) => Image(item, "Lock", 0.5f, -0.5f, 0.5f, 0.5f, false);
+
+        static T Story<T>(Component parent, string name, string role, params (string animation, string sound, float seconds)[] lines) where T : LevelStoryBase
+        {
+            var story = Add<T>(parent, name);
+            story.mainSkAnimation = Add<SkeletonAnimation>(story, role);
+            foreach (var line in lines) story.timeLine.Add(new TimeLineData { animation = line.animation, sound = line.sound, seconds = line.seconds });
+            return story;
+        }
+
+        /// <summary>A slot of the armature with its display children; shown is the display shown at first.</summary>
+        static Slot Slot(Component armature, string name, int displays, int shown = -1)
+        {
+            var slots = armature.transform.Find("slots") ?? Go(armature, "slots").transform;
+            var slot = Add<Slot>(slots, name);
+            for (int i = 0; i < displays; i++) Go(slot, name + "_" + i).SetActive(i == shown);
+            return slot;
+        }
+
+        /// <summary>A tool target: a collider with an Arrow child pointing at it.</summary>
+        static BoxCollider2D Target(Component parent, string name, float x, float y, float size = 2)
+        {
+            var target = Add<BoxCollider2D>(parent, name, x, y);
+            target.size = new Vector2(size, size);
+            Go(target, "Arrow", 0, size / 2);
+            return target;
+        }
+
+        static Image Image(Object parent, string name, float x, float y, float width = 1.5f, float height = 1.5f, bool raycastTarget = true)
+        {
+            var image = Add<Image>(parent, name, x, y);
+            image.raycastTarget = raycastTarget;
+            ((RectTransform)image.transform).sizeDelta = new Vector2(width, height);
+            return image;
+        }
+
+        static void Wire(UnityEventBase e, Object target, string method, Object argument = null) => e.AddPersistentListener(target, method, argument);
+
+        static GameObject Root(string name, bool activate = true)
+        {
+            var root = new GameObject(name);
+            root.SetActive(false);
+            if (activate) toActivate.Add(root);
+            return root;
+        }
+
+        static GameObject Go(Object parent, string name, float x = 0, float y = 0, float scale = 1)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent is GameObject g ? g.transform : ((Component)parent).transform);
+            go.transform.localPosition = new Vector3(x, y);
+            go.transform.localScale = Vector3.one * scale;
+            return go;
+        }
+
+        static T Add<T>(Object parent, string name, float x = 0, float y = 0) where T : Component => Go(parent, name, x, y).AddComponent<T>();
+
+        #endregion
+    }
+}
