@@ -153,7 +153,7 @@ namespace DG.Tweening
             tween.setup = () =>
             {
                 T from = getter(), to = tween.relative ? add(from, endValue) : endValue;
-                return k => setter(lerp(from, to, k));
+                return k => setter(k >= 1 ? to : lerp(from, to, k));
             };
             tweens.Add(tween);
             return tween;
