@@ -24,6 +24,7 @@ namespace Play
             switch (level)
             {
                 case 1: Level1(); break;
+                case 2: Level2(); break;
             }
             return toActivate;
         }
@@ -130,6 +131,103 @@ namespace Play
 
         #endregion
 
+        #region Level 2
+
+        static void Level2()
+        {
+            var pm = PageManager<Level2.LevelPageManager>();
+            var view = View<Level2.GameViewController>(pm);
+            var ui = UI<Level2.GameUIController>(pm);
+            Transform bar = ui.transform.Find("FirstBar");
+
+            var alisa = Add<Armature>(view.container, "Lv2_alisa", -3, 0);
+            foreach (var (slot, displays, shown) in new[] { ("mouth", 5, 1), ("eyeshadow_1", 3, -1), ("eyelash", 4, 0), ("pimple", 1, 0) }) Slot(alisa, slot, displays, shown);
+            for (int i = 0; i < 3; i++)
+            {
+                view.WaterSlots[i] = Slot(alisa, "water_" + i, 1, 0);
+                view.LotionSlots[i] = Slot(alisa, "lotion_" + i, 1, 0);
+            }
+            view.WaterSlot = Slot(alisa, "water", 1, 0);
+            view.LotionSlot = Slot(alisa, "lotion", 1, 0);
+            view.WaterSlot.color = view.LotionSlot.color = Color.clear;
+
+            view.Face = Go(view, "Face", 3, 0).transform;
+            Go(view.Face, "Mask").SetActive(false);
+            var bigFace = Go(view.Face, "bigface", 0, 0, 0).transform;
+            ui.BigFace = bigFace;
+            var face = Add<Armature>(bigFace, "face");
+            view.mainArmature = face;
+            var targets = new[] { ("mouth", 5, 1, "lipStickTarget"), ("eyeshadow_1", 3, -1, "eyeShadowTarget"), ("eyelash", 4, 0, "eyeLashTarget"),
+                ("facial", 1, 0, "facialTarget"), ("pimple", 1, 0, "pimpleTarget"), ("water", 1, 0, "waterTarget"), ("lotion", 1, 0, "lotionTarget") };
+            for (int i = 0; i < targets.Length; i++)
+            {
+                var (name, displays, shown, target) = targets[i];
+                var slot = Slot(face, name, displays, shown);
+                slot.transform.localPosition = new Vector3(0.015f * (i % 3) - 0.015f, 0.02f - 0.015f * (i / 3));
+                if (name == "facial" || name == "water" || name == "lotion") slot.color = Color.clear;
+                Target(slot, target, 0, 0, 0.012f);
+            }
+            var foams = Go(bigFace, "Foams").transform;
+            for (int i = 0; i < 6; i++) Go(foams, "foam" + i, 0.01f * (i % 3) - 0.01f, i < 3 ? 0.01f : -0.01f).SetActive(false);
+
+            view.HandTouch = Tap(view, "HandTouch", -3, -2, view, "OnHandTouch", false);
+            view.FacialTouch = Tap(view, "FacialTouch", 3, -2, view, "OnFacialTouch", false);
+            view.Water = Add<ParticleSystem>(view, "Water");
+            view.startStory = Story<Level2.LevelStartStory>(view, "StartStory", "alisa", ("1", "Vo/31", 2), ("2", "Vo/32", 2), ("3", "Vo/33", 2));
+            view.finishStory = Story<Level2.LevelFinishStory>(view, "FinishStory", "alisa", ("50", "Vo/47", 2), ("51", "Vo/48", 2));
+            view.finishStory.enabled = false;
+            view.finishStory.transform.localScale = Vector3.zero;
+
+            view.btnStore = (RectTransform)Image(ui, "btnStore", 2, 60, 1, 1).transform;
+            view.btnHome = (RectTransform)Image(ui, "btnHome", 4, 60, 1, 1).transform;
+            view.btnMoregame = (RectTransform)Image(ui, "btnMoregame", 6, 60, 1, 1).transform;
+            Add<ParticleSystem>(view.btnMoregame, "moregameParticle");
+
+            var hand = Tool(bar, "HandTool", 0, 4.5f, "pimpleTarget");
+            hand.GetComponent<UIToolCompleteCheck>().touchEnable = true;
+            Wire(hand.onHover, view, "OnTool1HandHover");
+            Add<Armature>(hand, "handArm");
+            view.CleanserCheck = Tool(bar, "CleanserTool", 0, 3).GetComponent<UIToolCompleteCheck>();
+            view.CleanserTool = view.CleanserCheck.gameObject.AddComponent<FoamTool>();
+            view.CleanserTool.foams = foams;
+            view.CleanserTool.radius = 1.5f;
+            view.WashTool = Tool(bar, "WashTool", 0, 3).gameObject.AddComponent<FoamCleanTool>();
+            view.WashTool.foams = foams;
+            view.WashTool.radius = 1.5f;
+            string[] names = { "TonerTool", "LotionTool", "MaskTool" }, hovers = { "OnTool7WaterHover", "OnTool8LotionHover", "OnTool9FacialHover" };
+            string[] tools = { "waterTarget", "lotionTarget", "facialTarget" };
+            for (int i = 0; i < 3; i++)
+            {
+                var tool = Tool(bar, names[i], 0, 3, tools[i]);
+                Wire(tool.onHover, view, hovers[i]);
+                if (i < 2) Add<Armature>(tool, names[i].Replace("Tool", "Arm"));
+                view.Tools[i] = tool.transform;
+            }
+            foreach (var hidden in new[] { "WashTool", "TonerTool", "LotionTool", "MaskTool" }) bar.Find(hidden).localScale = Vector3.zero;
+            view.LipstickCheck = MakeUpTool(bar, view, "LipstickTool", 1, "lipStickTarget", "OnTool3LipstickHover", "OnTool3LipstickClick", true);
+            view.EyeshadowCheck = MakeUpTool(bar, view, "EyeshadowTool", -0.5f, "eyeShadowTarget", "OnTool4EyeshadowHover", "OnTool4EyeshadowClick", false);
+            view.MascaraCheck = MakeUpTool(bar, view, "MascaraTool", -2, "eyeLashTarget", "OnTool5MascaraHover", "OnTool5MascaraClick", true);
+
+            Page(ui, view, "OnChangeLipstick", "OnLipstickConfirmed", 3, true);
+            Page(ui, view, "OnChangeEyeshadow", "OnEyeshadowConfirmed", 3, true);
+            Page(ui, view, "OnChangeMascara", "OnMascaraConfirmed", 3, true);
+        }
+
+        /// <summary>A make-up tool: a click opens its choices, then it is dragged (or rubbed) onto its target and shows the swatch.</summary>
+        static UIToolCompleteCheck MakeUpTool(Transform bar, Object view, string name, float y, string target, string hover, string click, bool rub)
+        {
+            var tool = Tool(bar, name, 0, y, target);
+            if (rub) tool.toolType = CollisionTriggerTool.ToolType.Rub;
+            Wire(tool.onHover, view, hover);
+            Wire(tool.onClick, view, click);
+            Image(tool, "Display", 0, 0, 1, 1, false);
+            var check = tool.GetComponent<UIToolCompleteCheck>();
+            check.clickTool = true;
+            return check;
+        }
+
+        #endregion
+
         #region Shared parts
 
         static T PageManager<T>() where T : GamePageManager
@@ -223,6 +321,16 @@ namespace Play
             handUITip.gameObject.SetActive(false);
             smallParticle = Add<ParticleSystem>(popup, "smallParticle");
             doneParticle = Add<ParticleSystem>(popup, "doneParticle");
+        }
+
+        /// <summary>A touchable world sprite: a collider whose touch calls the method.</summary>
+        static SpriteTouch Tap(Object parent, string name, float x, float y, Object target, string method, bool enabled = true)
+        {
+            var touch = Add<SpriteTouch>(parent, name, x, y);
+            touch.gameObject.AddComponent<BoxCollider2D>();
+            touch.touchEnable = enabled;
+            Wire(touch.onDown, target, method);
+            return touch;
         }
 
         /// <summary>A touch that is enabled later, with its hand hint as child 0; withSelf passes the touch to the method.</summary>
