@@ -25,6 +25,7 @@ namespace Play
             {
                 case 1: Level1(); break;
                 case 2: Level2(); break;
+                case 3: Level3(); break;
             }
             return toActivate;
         }
@@ -170,8 +171,8 @@ namespace Play
             var foams = Go(bigFace, "Foams").transform;
             for (int i = 0; i < 6; i++) Go(foams, "foam" + i, 0.01f * (i % 3) - 0.01f, i < 3 ? 0.01f : -0.01f).SetActive(false);
 
-            view.HandTouch = Tap(view, "HandTouch", -3, -2, view, "OnHandTouch", false);
-            view.FacialTouch = Tap(view, "FacialTouch", 3, -2, view, "OnFacialTouch", false);
+            view.HandTouch = Tap(view, "HandTouch", -3, -2, false, view, "OnHandTouch");
+            view.FacialTouch = Tap(view, "FacialTouch", 3, -2, false, view, "OnFacialTouch");
             view.Water = Add<ParticleSystem>(view, "Water");
             view.startStory = Story<Level2.LevelStartStory>(view, "StartStory", "alisa", ("1", "Vo/31", 2), ("2", "Vo/32", 2), ("3", "Vo/33", 2));
             view.finishStory = Story<Level2.LevelFinishStory>(view, "FinishStory", "alisa", ("50", "Vo/47", 2), ("51", "Vo/48", 2));
@@ -224,6 +225,81 @@ namespace Play
             var check = tool.GetComponent<UIToolCompleteCheck>();
             check.clickTool = true;
             return check;
+        }
+
+        #endregion
+
+        #region Level 3
+
+        static void Level3()
+        {
+            var pm = PageManager<Level3.LevelPageManager>();
+            var view = View<Level3.GameViewController>(pm);
+            var ui = UI<Level3.GameUIController>(pm);
+            Transform bar = ui.transform.Find("FirstBar");
+
+            var alisa = Add<Armature>(view.container, "alisa", 2, 0);
+            view.mainArmature = alisa;
+            Tap(alisa, "fishTouch", -1.5f, -2, false);
+            Tap(alisa, "facialTouch", 0, 2, false);
+            foreach (var (slot, displays, shown) in new[] { ("fish_1", 3, -1), ("fish_2", 3, -1), ("water_on1", 1, -1), ("water_on2", 1, -1), ("petal_front", 3, -1),
+                ("petal_back", 3, -1), ("mask_face", 1, -1), ("nailR", 4, -1), ("nailL", 4, -1) }) Slot(alisa, slot, displays, shown);
+            for (int i = 0; i < 4; i++) view.GlassSlots[i] = Slot(alisa, "glass_" + i, 1);
+            Target(Slot(alisa, "dirt", 1, 0), "towelTarget", 0, -1);
+            Target(view.container, "glassTarget", 0, -2);
+            Target(view.container, "petalTarget", 4, -2);
+
+            view.startStory = Story<Level3.LevelStartStory>(view, "StartStory", "alisa", ("60", "Vo/55", 2), ("61", "Vo/56", 2));
+            view.finishStory = Story<Level3.LevelFinishStory>(view, "FinishStory", "alisa", ("73", "Vo/66", 2), ("74", "Vo/67", 2), ("75", "Vo/68", 2));
+            view.finishStory.enabled = false;
+            view.finishStory.transform.localScale = Vector3.zero;
+
+            Wire(Tool(bar, "GlassTool", 0, 4, "glassTarget").onHover, view, "OnTool1GlassHover");
+            Wire(Tool(bar, "PetalTool", 0, 2, "petalTarget").onHover, view, "OnTool2PetalHover");
+            ClickTool(bar, "MaskTool", 0, view, "OnTool3MaskHover", "OnTool3MaskClick");
+            var towel = Tool(bar, "TowelTool", 0, -2, "towelTarget");
+            towel.toolType = CollisionTriggerTool.ToolType.Rub;
+            towel.rubSound = "Sounds/towel";
+            Wire(towel.onHover, view, "OnTool4TowelHover");
+            Lock(ClickTool(bar, "NailTool", -4, view, "OnTool5NailHover", "OnTool5NailClick"));
+
+            Page(ui, view, "OnChangeFish", "OnFishConfirmed", 3);
+            Page(ui, view, "OnChangeFlower", "OnFlowerConfirmed", 3);
+
+            var mask = Popup<MaskPopup>("MaskPopup");
+            mask.ScissorTool = Tool(mask, "ScissorTool", -7, 2, "packTarget").GetComponent<UIToolCompleteCheck>();
+            mask.ScissorTool.touchEnable = true;
+            Wire(mask.ScissorTool.GetComponent<CollisionTriggerTool>().onHover, mask, "OnScissorHover");
+            mask.FacialTool = Tool(mask, "FacialTool", -7, -2, "faceTarget").GetComponent<UIToolCompleteCheck>();
+            Wire(mask.FacialTool.GetComponent<CollisionTriggerTool>().onHover, mask, "OnFacialHover");
+            mask.FacialSlot1 = Slot(mask, "pack", 2, 0);
+            mask.FacialSlot1.transform.localPosition = new Vector3(-2, 2);
+            Target(mask.FacialSlot1, "packTarget", 0, 0);
+            mask.FacialSlot2 = Slot(mask, "facial", 3);
+            mask.FacialSlot2.transform.localPosition = new Vector3(3, 0);
+            Target(mask.FacialSlot2, "faceTarget", 0, 0);
+            mask.FacialTouch = TapTouch(mask, "FacialTouch", 3, -3, mask, "OnFacialTouch", false);
+            PopupTips(mask, out mask.handClickTip, out mask.handUITip, out mask.smallParticle, out mask.doneParticle);
+
+            var nail = Popup<NailPopup>("NailPopup");
+            var nails = Go(nail, "Nails", -4, -3).transform;
+            for (int i = 0; i < 4; i++)
+            {
+                var choice = Image(nails, "nail" + i, 2 * i, 0);
+                Wire(choice.gameObject.AddComponent<SpriteTouch>().onDown, nail, "OnChangeNail", choice.gameObject);
+            }
+            nail.NailSlot = Slot(nail, "hand", 4);
+            nail.FinishTouch = TapTouch(nail, "FinishBtn", 6, -3, nail, "OnFinishTouch", false);
+        }
+
+        /// <summary>A click tool: a click on it opens what it is for; it has no target to drag to.</summary>
+        static CollisionTriggerTool ClickTool(Transform bar, string name, float y, Object view, string hover, string click)
+        {
+            var tool = Tool(bar, name, 0, y);
+            tool.GetComponent<UIToolCompleteCheck>().clickTool = true;
+            Wire(tool.onHover, view, hover);
+            Wire(tool.onClick, view, click);
+            return tool;
         }
 
         #endregion
@@ -323,13 +399,13 @@ namespace Play
             doneParticle = Add<ParticleSystem>(popup, "doneParticle");
         }
 
-        /// <summary>A touchable world sprite: a collider whose touch calls the method.</summary>
-        static SpriteTouch Tap(Object parent, string name, float x, float y, Object target, string method, bool enabled = true)
+        /// <summary>A touchable world sprite: a collider whose touch calls the method, when one is given.</summary>
+        static SpriteTouch Tap(Object parent, string name, float x, float y, bool enabled, Object target = null, string method = null)
         {
             var touch = Add<SpriteTouch>(parent, name, x, y);
             touch.gameObject.AddComponent<BoxCollider2D>();
             touch.touchEnable = enabled;
-            Wire(touch.onDown, target, method);
+            if (method != null) Wire(touch.onDown, target, method);
             return touch;
         }
 
