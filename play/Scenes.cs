@@ -26,6 +26,7 @@ namespace Play
                 case 1: Level1(); break;
                 case 2: Level2(); break;
                 case 3: Level3(); break;
+                case 4: Level4(); break;
             }
             return toActivate;
         }
@@ -304,11 +305,81 @@ namespace Play
 
         #endregion
 
+        #region Level 4
+
+        /// <summary>The runner: ground with a gap at x 12 to 13.5, a move hint at -2.5, a jump hint at 10, the first NPC at 4.</summary>
+        static void Level4()
+        {
+            var pm = PageManager<Level4.LevelPageManager>();
+            var view = View<Level4.GameViewController>(pm);
+            var ui = UI<Level4.GameUIController>(pm);
+            view.Mask = Image(view, "Mask", 0, 0, 20, 12, false);
+            view.Mask.color = Color.clear;
+
+            var run = Add<RunController>(view, "RunController");
+            var cat = Add<CatController>(run, "cat", -4, -1.66f);
+            cat.gameObject.AddComponent<CharacterController>();
+            cat.CatAnimation = run.CatArm = Add<SkeletonAnimation>(cat, "CatArm");
+            cat.Arrow = Go(cat, "Arrow", 0, 1);
+            cat.HandTip = ui.transform.Find("HandTip").gameObject;
+            cat.HandClickTip = ui.transform.Find("HandClickTip").gameObject;
+            foreach (var (name, x, width) in new[] { ("ground1", 1f, 22f), ("ground2", 81.75f, 136.5f) })
+            {
+                var ground = Add<BoxCollider>(run, name, x, -2.16f);
+                ground.size = new Vector3(width, 1, 1);
+            }
+
+            run.MoveTouchGroup = Go(run, "MoveTouchGroup").transform;
+            var joystick = Image(run.MoveTouchGroup, "Joystick", -7, -4, 2, 2).gameObject.AddComponent<JoystickController>();
+            var jump = Image(run.MoveTouchGroup, "JumpBtn", 7, -4).gameObject.AddComponent<UITouchScale>();
+            run.Progress = Go(run, "Progress", 0, 5).transform;
+            run.Progress.localScale = new Vector3(1, 0, 1);
+            run.Bar = Image(run.Progress, "Bar", 0, 0, 4, 0.5f, false);
+            run.Bar.fillAmount = 0;
+            run.Word = Go(run, "Word", 0, 2, 0).transform;
+            cat.GameFailPopup = Go(run, "GameFailPopup").transform;
+            cat.GameFailPopup.localScale = new Vector3(1, 0, 1);
+            Image(cat.GameFailPopup, "ReplayBtn", -2, 0).gameObject.AddComponent<UITouchScale>();
+            Image(cat.GameFailPopup, "OverBtn", 2, 0).gameObject.AddComponent<UITouchScale>();
+
+            foreach (var (name, type, x) in new[] { ("MoveHint", RemindController.ActionType.Move, -2.5f), ("JumpHint", RemindController.ActionType.Jump, 10f) })
+            {
+                var hint = Add<RemindController>(run, name, x, -1.66f);
+                hint.CurType = type;
+                hint.handTip = cat.HandTip.transform;
+                hint.JumpBtn = jump.transform;
+                hint.Joystick = joystick.transform;
+            }
+            for (int i = 0; i < 2; i++) Add<RunBgMoveController>(run, "bg" + i, 36.2f * i);
+
+            var group = Go(run, "NPCGroup", 0, -2);
+            NPC(group, "NPC", 0).gameObject.SetActive(false);
+            NPC(group, "NPC1", 4);
+
+            var popup = Popup<GameReplayPopUpController>("GameReplayPopUp", "OnCloseBtnTouch");
+            Wire(Image(popup, "ReplayBtn", -2, 0).gameObject.AddComponent<SpriteTouch>().onDown, popup, "OnReplayBtnTouch");
+            Wire(Image(popup, "VideoBtn", 2, 0).gameObject.AddComponent<SpriteTouch>().onDown, popup, "OnVideoBtnTouch");
+        }
+
+        /// <summary>A trapped NPC: its armature with the freed and locked looks, its cloud, and its bobbing tween.</summary>
+        static NPCController NPC(Object group, string name, float x)
+        {
+            var npc = Add<NPCController>(group, name, x, 0.5f);
+            npc.gameObject.AddComponent<DG.Tweening.DOTweenAnimation>().endValueV3 = new Vector3(0, 0.2f);
+            var arm = Add<Armature>(npc, "npc");
+            Slot(arm, "npcfree", 3);
+            Slot(arm, "npclock", 3, 0);
+            Add<ParticleSystem>(npc, "cloud");
+            return npc;
+        }
+
+        #endregion
+
         #region Shared parts
 
         static T PageManager<T>() where T : GamePageManager
         {
-            Root("Main Camera").AddComponent<Camera>();
+            Root("MainCamera").AddComponent<Camera>();
             var pm = Root("LevelPageManager").AddComponent<T>();
             pm.quanpingsmallParticle = Add<ParticleSystem>(pm, "quanpingsmall");
             pm.quanpingBigParticle = Add<ParticleSystem>(pm, "quanpingBig");
@@ -378,14 +449,14 @@ namespace Play
         }
 
         /// <summary>A popup prefab, registered as PopUps/NAME; its full-screen image takes the touches meant for what lies below.</summary>
-        static T Popup<T>(string name) where T : BasePopUp
+        static T Popup<T>(string name, string close = "Close") where T : BasePopUp
         {
             var root = new GameObject(name);
             Resources.Register("PopUps/" + name, root);
             ((RectTransform)root.transform).sizeDelta = new Vector2(20, 12);
             root.AddComponent<Image>();
             var popup = root.AddComponent<T>();
-            Wire(Image(popup, "CloseBtn", 8.5f, 5, 1, 1).gameObject.AddComponent<SpriteTouch>().onDown, popup, "Close");
+            Wire(Image(popup, "CloseBtn", 8.5f, 5, 1, 1).gameObject.AddComponent<SpriteTouch>().onDown, popup, close);
             return popup;
         }
 
