@@ -34,6 +34,12 @@ namespace Play
         public static void Start(int level)
         {
             Engine.Reset();
+            Load(level);
+        }
+
+        /// <summary>Builds level N's scene, activates it and runs its first frame.</summary>
+        public static void Load(int level)
+        {
             foreach (var root in Scenes.Build(level))
             {
                 root.SetActive(true);

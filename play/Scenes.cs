@@ -27,6 +27,7 @@ namespace Play
                 case 2: Level2(); break;
                 case 3: Level3(); break;
                 case 4: Level4(); break;
+                case 5: Level5(); break;
             }
             return toActivate;
         }
@@ -298,7 +299,7 @@ namespace Play
         {
             var tool = Tool(bar, name, 0, y);
             tool.GetComponent<UIToolCompleteCheck>().clickTool = true;
-            Wire(tool.onHover, view, hover);
+            if (hover != null) Wire(tool.onHover, view, hover);
             Wire(tool.onClick, view, click);
             return tool;
         }
@@ -371,6 +372,44 @@ namespace Play
             Slot(arm, "npclock", 3, 0);
             Add<ParticleSystem>(npc, "cloud");
             return npc;
+        }
+
+        #endregion
+
+        #region Level 5
+
+        static void Level5()
+        {
+            var pm = PageManager<Level5.LevelPageManager>();
+            var view = View<Level5.GameViewController>(pm);
+            var ui = UI<Level5.GameUIController>(pm);
+
+            Lock(ClickTool(ui.transform.Find("FirstBar"), "FoodTool", 4, view, null, "OnTool1FoodClick"));
+
+            var mask = Add<SpriteMask>(view.container, "LineMask", 0, -3);
+            mask.maskSize = new Rect(-4, -0.5f, 1, 1);
+            var handle = Image(mask, "handle", -4, 0, 1, 1).gameObject.AddComponent<LineDrag>();
+            handle.finishTransform = Go(mask, "finish", 4, 0).transform;
+            var trigger = handle.gameObject.AddComponent<UnityEngine.EventSystems.EventTrigger>();
+            foreach (var (id, method) in new[] { (UnityEngine.EventSystems.EventTriggerType.PointerDown, "OnDown"), (UnityEngine.EventSystems.EventTriggerType.Drag, "OnMove"),
+                (UnityEngine.EventSystems.EventTriggerType.PointerUp, "OnUp") })
+            {
+                var entry = new UnityEngine.EventSystems.EventTrigger.Entry { eventID = id };
+                Wire(entry.callback, handle, method);
+                trigger.triggers.Add(entry);
+            }
+
+            var popup = Popup<FoodController>("FoodPopup");
+            for (int i = 0; i < 9; i++)
+            {
+                Wire(Tool(popup, "food" + i, -6, 4 - i, "plateTarget").onHover, popup, "OnFoodHover");
+                popup.transform.Find("food" + i).GetComponent<UIToolCompleteCheck>().touchEnable = true;
+                var plate = Add<DisplaySpriteFrames>(popup, "plate" + i, 4, 4 - i);
+                Go(plate, "empty");
+                Go(plate, "full").SetActive(false);
+                Target(plate, "plateTarget", 0, 0, 0.8f);
+            }
+            PopupTips(popup, out popup.handClickTip, out popup.handUITip, out _, out popup.doneParticle);
         }
 
         #endregion
