@@ -11,22 +11,20 @@ namespace Bone2D
         /// <summary>How long each animation of this armature lasts.</summary>
         public float animationLength = 1;
         public string[] animations = new string[0];
-        [NonSerialized] int playing;
 
-        /// <summary>A new animation replaces the one playing, whose done is then not called.</summary>
+        /// <summary>done is called once the animation's length has passed.</summary>
         public void PlayAnimation(string animationName, Action done = null)
         {
             Debug.Log($"anim {name} {animationName}");
-            int id = ++playing;
-            if (done != null) StartCoroutine(Finish(id, done));
+            if (done != null) StartCoroutine(Finish(done));
         }
 
         public void PlayAnimationByIndex(int index, Action done = null) => PlayAnimation(animations[index], done);
 
-        IEnumerator Finish(int id, Action done)
+        IEnumerator Finish(Action done)
         {
             yield return new WaitForSeconds(animationLength);
-            if (id == playing) done();
+            done();
         }
     }
 

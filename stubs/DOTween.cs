@@ -11,7 +11,7 @@ namespace DG.Tweening
     public delegate T DOGetter<out T>();
     public delegate void DOSetter<in T>(T value);
 
-    public enum Ease { Linear, InSine, OutSine, InOutSine, OutQuad, InBack, OutBack }
+    public enum Ease { Linear, OutSine, InOutSine, OutQuad, InBack, OutBack }
 
     public enum LoopType { Restart, Yoyo }
 
@@ -103,7 +103,6 @@ namespace DG.Tweening
             const float s = 1.70158f;
             switch (ease)
             {
-                case Ease.InSine: return 1 - (float)Math.Cos(t * Math.PI / 2);
                 case Ease.OutSine: return (float)Math.Sin(t * Math.PI / 2);
                 case Ease.InOutSine: return -((float)Math.Cos(Math.PI * t) - 1) / 2;
                 case Ease.OutQuad: return 1 - (1 - t) * (1 - t);

@@ -197,8 +197,6 @@ namespace UnityEngine
         public static implicit operator bool(Object o) => !(o is null) && !o.destroyed;
         public override bool Equals(object other) => ReferenceEquals(this, other);
         public override int GetHashCode() => base.GetHashCode();
-        public override string ToString() => name;
-
         /// <summary>Takes effect at the end of the frame.</summary>
         public static void Destroy(Object o)
         {
@@ -365,22 +363,11 @@ namespace UnityEngine
         /// <summary>A name or a path from a root; active objects only.</summary>
         public static GameObject Find(string name)
         {
-            var parts = name.Split(new[] { '/' }, 2);
-            foreach (var root in Engine.roots)
-            {
-                if (!root.activeInHierarchy) continue;
-                if (parts.Length == 2 && root.name == parts[0])
-                {
-                    var found = root.transform.Find(parts[1]);
-                    if (found != null && found.gameObject.activeInHierarchy) return found.gameObject;
-                }
-                if (parts.Length == 1)
-                {
-                    var hit = Engine.SceneOrder().FirstOrDefault(g => g.name == name);
-                    if (hit != null) return hit;
-                }
-            }
-            return null;
+            if (!name.Contains('/')) return Engine.SceneOrder().FirstOrDefault(g => g.name == name);
+            string[] parts = name.Split('/', 2);
+            GameObject root = Engine.roots.FirstOrDefault(r => r.name == parts[0] && r.activeInHierarchy);
+            Transform found = root == null ? null : root.transform.Find(parts[1]);
+            return found != null && found.gameObject.activeInHierarchy ? found.gameObject : null;
         }
     }
 
@@ -416,11 +403,6 @@ namespace UnityEngine
             return c;
         }
 
-        public void StopAllCoroutines()
-        {
-            foreach (var c in Engine.coroutines) if (c.owner == this) c.done = true;
-        }
-
         internal object Message(string name)
         {
             var method = Engine.FindMessage(GetType(), name);
@@ -447,7 +429,7 @@ namespace UnityEngine
 
     public sealed class Coroutine : YieldInstruction
     {
-        internal readonly MonoBehaviour owner;
+        readonly MonoBehaviour owner;
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal bool done;
         int lastFrame = -1;
@@ -572,7 +554,6 @@ namespace UnityEngine
     public class SpriteRenderer : Behaviour
     {
         public Sprite sprite;
-        public Color color = Color.white;
     }
 
     public class ParticleSystem : Component
@@ -791,8 +772,6 @@ namespace UnityEngine
         public static Vector3 one => new Vector3(1, 1, 1);
         public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => a + (b - a) * t;
-        public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
-        public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
         public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
@@ -841,7 +820,6 @@ namespace UnityEngine.UI
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
 
     /// <summary>A call set in the Inspector: a target, a method name and an optional object argument.</summary>
     public class PersistentCall
@@ -884,7 +862,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> listeners = new List<UnityAction>();
         public void AddListener(UnityAction call) => listeners.Add(call);
-        public void RemoveAllListeners() => listeners.Clear();
 
         public void Invoke()
         {
@@ -895,14 +872,7 @@ namespace UnityEngine.Events
 
     public class UnityEvent<T0> : UnityEventBase
     {
-        readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
-        public void AddListener(UnityAction<T0> call) => listeners.Add(call);
-
-        public void Invoke(T0 arg0)
-        {
-            InvokePersistent(new object[] { arg0 });
-            foreach (var l in listeners.ToArray()) l(arg0);
-        }
+        public void Invoke(T0 arg0) => InvokePersistent(new object[] { arg0 });
     }
 }
 
