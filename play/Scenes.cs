@@ -129,7 +129,8 @@ namespace Play
             Target(popup, "SprayTarget", 4, -3);
             popup.Line = Go(popup, "Line");
             popup.Line.SetActive(false);
-            PopupTips(popup, out popup.handClickTip, out popup.handUITip, out popup.smallParticle, out popup.doneParticle);
+            PopupTips(popup, out popup.handClickTip, out popup.handUITip, out popup.doneParticle);
+            popup.smallParticle = Add<ParticleSystem>(popup, "smallParticle");
         }
 
         #endregion
@@ -281,7 +282,8 @@ namespace Play
             mask.FacialSlot2.transform.localPosition = new Vector3(3, 0);
             Target(mask.FacialSlot2, "faceTarget", 0, 0);
             mask.FacialTouch = TapTouch(mask, "FacialTouch", 3, -3, mask, "OnFacialTouch", false);
-            PopupTips(mask, out mask.handClickTip, out mask.handUITip, out mask.smallParticle, out mask.doneParticle);
+            PopupTips(mask, out mask.handClickTip, out mask.handUITip, out mask.doneParticle);
+            mask.smallParticle = Add<ParticleSystem>(mask, "smallParticle");
 
             var nail = Popup<NailPopup>("NailPopup");
             var nails = Go(nail, "Nails", -4, -3).transform;
@@ -409,7 +411,7 @@ namespace Play
                 Go(plate, "full").SetActive(false);
                 Target(plate, "plateTarget", 0, 0, 0.8f);
             }
-            PopupTips(popup, out popup.handClickTip, out popup.handUITip, out _, out popup.doneParticle);
+            PopupTips(popup, out popup.handClickTip, out popup.handUITip, out popup.doneParticle);
         }
 
         #endregion
@@ -469,7 +471,8 @@ namespace Play
         /// <summary>A second-bar page: choices that call the view's change method with themselves, and a confirm button.</summary>
         static Transform Page(BaseGameUIController ui, Object view, string change, string confirm, int choices, bool swatches = false)
         {
-            var page = Go(ui.transform.Find("SecondBar"), "page" + ui.transform.Find("SecondBar").childCount);
+            Transform bar = ui.transform.Find("SecondBar");
+            var page = Go(bar, "page" + bar.childCount);
             for (int i = 0; i < choices; i++)
             {
                 var choice = Image(page, "choice" + i, -6 + 2 * i, 0);
@@ -499,13 +502,12 @@ namespace Play
             return popup;
         }
 
-        static void PopupTips(Component popup, out RectTransform handClickTip, out RectTransform handUITip, out ParticleSystem smallParticle, out ParticleSystem doneParticle)
+        static void PopupTips(Component popup, out RectTransform handClickTip, out RectTransform handUITip, out ParticleSystem doneParticle)
         {
             handClickTip = (RectTransform)Image(popup, "handClickTip", 0, 0, 1, 1, false).transform;
             handUITip = (RectTransform)Image(popup, "handUITip", 0, 0, 1, 1, false).transform;
             handClickTip.gameObject.SetActive(false);
             handUITip.gameObject.SetActive(false);
-            smallParticle = Add<ParticleSystem>(popup, "smallParticle");
             doneParticle = Add<ParticleSystem>(popup, "doneParticle");
         }
 
