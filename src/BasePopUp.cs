@@ -36,7 +36,9 @@ public abstract class BasePopUp : MonoBehaviour
         OnShow();
     }
 
-    protected abstract void OnUnlockContents();
+    protected virtual void OnUnlockContents()
+    {
+    }
 
     protected virtual void OnStart()
     {

@@ -39,8 +39,4 @@ public class GameReplayPopUpController : BasePopUp
             Close();
         });
     }
-
-    protected override void OnUnlockContents()
-    {
-    }
 }

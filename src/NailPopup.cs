@@ -28,10 +28,6 @@ public class NailPopup : BasePopUp
         Close();
     }
 
-    protected override void OnUnlockContents()
-    {
-    }
-
     protected override void OnClose()
     {
         base.OnClose();

@@ -1,30 +1,20 @@
-// Stand-in for the Spine runtime (Spine, Spine.Unity): a skeleton's animation tracks, printed as `spine OBJECT NAME`.
+// Stand-in for the Spine runtime (Spine, Spine.Unity): the animation set on a skeleton, printed as `spine OBJECT NAME`.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace Spine
 {
-    public class TrackEntry
-    {
-        public string animationName;
-        public bool loop;
-    }
-
     public class AnimationState
     {
         readonly Component owner;
-        readonly Dictionary<int, TrackEntry> tracks = new Dictionary<int, TrackEntry>();
 
         public AnimationState(Component owner) { this.owner = owner; }
 
-        public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)
-        {
-            Debug.Log($"spine {owner.name} {animationName}");
-            return tracks[trackIndex] = new TrackEntry { animationName = animationName, loop = loop };
-        }
+        public void SetAnimation(int trackIndex, string animationName, bool loop) => Debug.Log($"spine {owner.name} {animationName}");
 
-        public void ClearTracks() => tracks.Clear();
+        public void ClearTracks()
+        {
+        }
     }
 }
 

@@ -247,7 +247,7 @@ namespace UnityEngine
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (f.IsDefined(typeof(NonSerializedAttribute)) || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
-                    if (f.IsPublic || t.Assembly == typeof(Object).Assembly || f.IsDefined(typeof(SerializeField)))
+                    if (f.IsPublic || t.Assembly == typeof(Object).Assembly)
                         f.SetValue(to, Remap(f.GetValue(from), map));
                 }
             }
@@ -591,7 +591,6 @@ namespace UnityEngine
 
     public class Collider2D : Behaviour
     {
-        public Vector2 offset;
         protected virtual Vector2 Size => Vector2.zero;
 
         public Bounds bounds
@@ -599,7 +598,7 @@ namespace UnityEngine
             get
             {
                 Vector3 s = transform.lossyScale;
-                return new Bounds(transform.position + Vector3.Scale(s, offset), Vector3.Scale(new Vector3(Math.Abs(s.x), Math.Abs(s.y), 0), Size));
+                return new Bounds(transform.position, Vector3.Scale(new Vector3(Math.Abs(s.x), Math.Abs(s.y), 0), Size));
             }
         }
 
@@ -619,7 +618,6 @@ namespace UnityEngine
     /// <summary>A 3D box that a CharacterController lands on.</summary>
     public class BoxCollider : Behaviour
     {
-        public Vector3 center;
         public Vector3 size = Vector3.one;
     }
 
@@ -636,7 +634,7 @@ namespace UnityEngine
             {
                 foreach (var box in Engine.SceneOrder().Select(g => g.GetComponent<BoxCollider>()).Where(b => b != null && b.enabled))
                 {
-                    Vector3 s = box.transform.lossyScale, c = box.transform.position + Vector3.Scale(s, box.center);
+                    Vector3 s = box.transform.lossyScale, c = box.transform.position;
                     float half = Math.Abs(s.x * box.size.x) / 2, top = c.y + Math.Abs(s.y * box.size.y) / 2;
                     if (Math.Abs(to.x - c.x) <= half && from.y >= top - 0.01f && to.y <= top)
                     {
@@ -745,9 +743,6 @@ namespace UnityEngine
 
     public class SpaceAttribute : Attribute { }
 
-    [AttributeUsage(AttributeTargets.Field)]
-    public class SerializeField : Attribute { }
-
     public struct Vector2
     {
         public float x, y;
@@ -775,7 +770,6 @@ namespace UnityEngine
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
         public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
-        public static Vector3 operator *(float d, Vector3 a) => a * d;
         public override string ToString() => $"({x:0.##}, {y:0.##})";
     }
 
@@ -882,7 +876,7 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData : BaseEventData
     {
-        public Vector2 position, delta;
+        public Vector2 position;
     }
 
     public interface IEventSystemHandler { }
@@ -923,7 +917,6 @@ namespace UnityEngine.EventSystems
     {
         static GameObject pressed, dragged;
         static bool dragging;
-        static Vector2 last;
 
         internal static void Clear()
         {
@@ -974,7 +967,7 @@ namespace UnityEngine.EventSystems
         static void Send<T>(GameObject go, Vector2 point, Action<T, PointerEventData> call)
         {
             if (go == null) return;
-            var data = new PointerEventData { position = point, delta = point - last };
+            var data = new PointerEventData { position = point };
             foreach (var handler in go.components.OfType<T>().ToArray())
             {
                 try
@@ -991,7 +984,6 @@ namespace UnityEngine.EventSystems
         public static void PointerDown(Vector2 point)
         {
             Input.mousePosition = point;
-            last = point;
             var hit = Raycast(point);
             pressed = HandlerOf<IPointerDownHandler>(hit) ?? HandlerOf<IPointerClickHandler>(hit);
             dragged = HandlerOf<IDragHandler>(hit);
@@ -1008,7 +1000,6 @@ namespace UnityEngine.EventSystems
                 Send<IBeginDragHandler>(dragged, point, (h, d) => h.OnBeginDrag(d));
             }
             Send<IDragHandler>(dragged, point, (h, d) => h.OnDrag(d));
-            last = point;
         }
 
         public static void PointerUp(Vector2 point)
