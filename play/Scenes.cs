@@ -359,7 +359,7 @@ namespace Play
             NPC(group, "NPC", 0).gameObject.SetActive(false);
             NPC(group, "NPC1", 4);
 
-            var popup = Popup<GameReplayPopUpController>("GameReplayPopUp", "OnCloseBtnTouch");
+            var popup = Popup<GameReplayPopUpController>("GameReplayPopUp", false);
             Wire(Image(popup, "ReplayBtn", -2, 0).gameObject.AddComponent<SpriteTouch>().onDown, popup, "OnReplayBtnTouch");
             Wire(Image(popup, "VideoBtn", 2, 0).gameObject.AddComponent<SpriteTouch>().onDown, popup, "OnVideoBtnTouch");
         }
@@ -491,14 +491,14 @@ namespace Play
         }
 
         /// <summary>A popup prefab, registered as PopUps/NAME; its full-screen image takes the touches meant for what lies below.</summary>
-        static T Popup<T>(string name, string close = "Close") where T : BasePopUp
+        static T Popup<T>(string name, bool closeButton = true) where T : BasePopUp
         {
             var root = new GameObject(name);
             Resources.Register("PopUps/" + name, root);
             ((RectTransform)root.transform).sizeDelta = new Vector2(20, 12);
             root.AddComponent<Image>();
             var popup = root.AddComponent<T>();
-            Wire(Image(popup, "CloseBtn", 8.5f, 5, 1, 1).gameObject.AddComponent<SpriteTouch>().onDown, popup, close);
+            if (closeButton) Wire(Image(popup, "CloseBtn", 8.5f, 5, 1, 1).gameObject.AddComponent<SpriteTouch>().onDown, popup, "Close");
             return popup;
         }
 

@@ -1,12 +1,12 @@
 using System;
 
 /// <summary>
-/// The popup after a fall: replay, close, or watch a video, which calls the video callback only
+/// The popup after a fall: replay, or watch a video, which calls the video callback only
 /// when the video was rewarded.
 /// </summary>
 public class GameReplayPopUpController : BasePopUp
 {
-    /// <summary>Raised with true for replay and false for close.</summary>
+    /// <summary>Raised with true for replay.</summary>
     public event Action<bool> btnCallBack;
 
     private string videoId;
@@ -21,12 +21,6 @@ public class GameReplayPopUpController : BasePopUp
     public void OnReplayBtnTouch()
     {
         if (btnCallBack != null) btnCallBack(true);
-        Close();
-    }
-
-    public void OnCloseBtnTouch()
-    {
-        if (btnCallBack != null) btnCallBack(false);
         Close();
     }
 

@@ -96,6 +96,10 @@ namespace Game.Tests
             Assert.Equal(6, Count("sound bubble_break"));
             Printed("level 4 done");
             Assert.Equal(1, PlayerPrefs.GetInt("level_done_4"));
+            Run("joy 1 10", Jump, "joy 1 5");
+            Assert.Equal(6, Count("sound bubble_break"));
+            Assert.Equal(1, Count("level 4 done"));
+            Assert.Equal(1f, Get<Image>(Run4 + "Progress/Bar").fillAmount, 3);
         }
 
         [Fact]

@@ -17,6 +17,8 @@ namespace Level4
 
         public void OnAllToolDone()
         {
+            CatController.instance.CouldMove = false;
+            CatController.instance.CouldJump = false;
             OnAllToolsDone();
         }
     }
