@@ -10,8 +10,8 @@ namespace Play
 {
     /// <summary>
     /// Each level's scene built in code: the objects, Inspector values and event wiring that the
-    /// level's Unity scene and prefabs hold, in the names the scripts look up. Screen and world share
-    /// units: the screen spans about x -10 to 10 and y -6 to 6.
+    /// level's Unity scene and prefabs hold, in the names the scripts look up. The world's screen spans
+    /// about x -10 to 10 and y -6 to 6; the canvas, GameUI, counts in pixels at 0.01 of a unit, 2000 by 1200.
     /// </summary>
     public static class Scenes
     {
@@ -73,14 +73,14 @@ namespace Play
             view.danceController = dance;
             view.DanceFinishParticle = Add<ParticleSystem>(view, "DanceFinishParticle");
 
-            Wire(Tool(bar, "ClothTool", 0, 4, "ClothTarget").onHover, view, "OnTool1ClothHover");
-            Wire(Tool(bar, "DressTool", 0, 2, "DressTarget").onHover, view, "OnTool2DressHover");
+            Wire(Tool(bar, "ClothTool", 0, 400, "ClothTarget").onHover, view, "OnTool1ClothHover");
+            Wire(Tool(bar, "DressTool", 0, 200, "DressTarget").onHover, view, "OnTool2DressHover");
             Wire(Tool(bar, "ShoeTool", 0, 0, "ShoeTarget").onHover, view, "OnTool3ShoeHover");
-            var ball = Tool(bar, "BallTool", 0, -2, "BallTarget");
+            var ball = Tool(bar, "BallTool", 0, -200, "BallTarget");
             Wire(ball.onHover, view, "OnTool4BallHover");
             Wire(ball.onClick, view, "OnTool4BallClick");
             Lock(ball);
-            var danceTool = Tool(bar, "DanceTool", 0, -4);
+            var danceTool = Tool(bar, "DanceTool", 0, -400);
             danceTool.GetComponent<UIToolCompleteCheck>().clickTool = true;
             Wire(danceTool.onHover, view, "OnTool5DanceHover");
             Wire(danceTool.onClick, view, "OnTool5DanceClick");
@@ -96,24 +96,24 @@ namespace Play
         static void BallPopup()
         {
             var popup = Popup<BallPopup>("BallPopup");
-            popup.ToolGroup = Go(popup, "ToolGroup", -7, 0).transform;
+            popup.ToolGroup = Go(popup, "ToolGroup", -700, 0).transform;
             string[] hovers = { "OnTapeHover", "OnRopeHover", "OnScissorHover", "OnCombHover", "OnTool5Hover" };
             string[] targets = { "TapeTarget", "RopeTarget", "ScissorTarget", "combTarget", "SprayTarget" };
             for (int i = 0; i < 5; i++)
             {
-                var tool = Tool(popup.ToolGroup, "tool" + (i + 1), 0, 4 - 2 * i, targets[i]);
+                var tool = Tool(popup.ToolGroup, "tool" + (i + 1), 0, 400 - 200 * i, targets[i]);
                 Wire(tool.onHover, popup, hovers[i]);
             }
             popup.ToolGroup.Find("tool1").GetComponent<UIToolCompleteCheck>().touchEnable = true;
             popup.ToolGroup.Find("tool4").GetComponent<CollisionTriggerTool>().toolType = CollisionTriggerTool.ToolType.Rub;
             Add<ParticleSystem>(popup.ToolGroup.Find("tool5"), "spray");
 
-            var slots = Go(popup, "slots", 2, 0);
-            popup.TapeSlot1 = Add<Slot>(slots, "tape_1", -2, 3);
+            var slots = Go(popup, "slots", 200, 0);
+            popup.TapeSlot1 = Add<Slot>(slots, "tape_1", -200, 300);
             popup.Touch1 = TapTouch(popup.TapeSlot1, "Touch1", 0, 0, popup, "OnTapeTouch", true);
             popup.Touch1.gameObject.SetActive(false);
-            Target(popup.TapeSlot1, "TapeTarget", 0, 0);
-            popup.TapeSlot2 = Add<Slot>(slots, "tape_2", 2, 3);
+            Target(popup.TapeSlot1, "TapeTarget", 0, 0, 200);
+            popup.TapeSlot2 = Add<Slot>(slots, "tape_2", 200, 300);
             popup.Touch2 = TapTouch(popup.TapeSlot2, "Touch2", 0, 0, popup, "OnTapeTouch", true);
             for (int i = 0; i < 9; i++)
             {
@@ -121,12 +121,12 @@ namespace Play
                 Go(popup.RopeSlots[i], "rope_" + i + "_0").SetActive(i == 0);
             }
             popup.BallSlot = Slot(popup, "ball", 4);
-            Target(popup, "RopeTarget", 0, 1);
-            Target(popup, "ScissorTarget", 4, 1);
-            popup.RopeTouch = TapTouch(popup, "RopeTouch", 2, -1, popup, "OnTapeTouch", false);
-            popup.Rope2Touch = TapTouch(popup, "Rope2Touch", 4, -1, popup, "OnRope2Touch", false);
-            Target(Image(popup, "BallImage", 0, -3, 2, 2, false), "combTarget", 0, 0);
-            Target(popup, "SprayTarget", 4, -3);
+            Target(popup, "RopeTarget", 0, 100, 200);
+            Target(popup, "ScissorTarget", 400, 100, 200);
+            popup.RopeTouch = TapTouch(popup, "RopeTouch", 200, -100, popup, "OnTapeTouch", false);
+            popup.Rope2Touch = TapTouch(popup, "Rope2Touch", 400, -100, popup, "OnRope2Touch", false);
+            Target(Image(popup, "BallImage", 0, -300, 200, 200, false), "combTarget", 0, 0, 200);
+            Target(popup, "SprayTarget", 400, -300, 200);
             popup.Line = Go(popup, "Line");
             popup.Line.SetActive(false);
             PopupTips(popup, out popup.handClickTip, out popup.handUITip, out popup.doneParticle);
@@ -182,35 +182,36 @@ namespace Play
             view.finishStory.enabled = false;
             view.finishStory.transform.localScale = Vector3.zero;
 
-            view.btnStore = (RectTransform)Image(ui, "btnStore", 2, 60, 1, 1).transform;
-            view.btnHome = (RectTransform)Image(ui, "btnHome", 4, 60, 1, 1).transform;
-            view.btnMoregame = (RectTransform)Image(ui, "btnMoregame", 6, 60, 1, 1).transform;
+            var top = Go(ui, "Top", 0, 600);
+            view.btnStore = (RectTransform)Image(top, "btnStore", 200, 60, 100, 100).transform;
+            view.btnHome = (RectTransform)Image(top, "btnHome", 400, 60, 100, 100).transform;
+            view.btnMoregame = (RectTransform)Image(top, "btnMoregame", 600, 60, 100, 100).transform;
             Add<ParticleSystem>(view.btnMoregame, "moregameParticle");
 
-            var hand = Tool(bar, "HandTool", 0, 4.5f, "pimpleTarget");
+            var hand = Tool(bar, "HandTool", 0, 450, "pimpleTarget");
             hand.GetComponent<UIToolCompleteCheck>().touchEnable = true;
             Wire(hand.onHover, view, "OnTool1HandHover");
             Add<Armature>(hand, "handArm");
-            view.CleanserCheck = Tool(bar, "CleanserTool", 0, 3).GetComponent<UIToolCompleteCheck>();
+            view.CleanserCheck = Tool(bar, "CleanserTool", 0, 300).GetComponent<UIToolCompleteCheck>();
             view.CleanserTool = view.CleanserCheck.gameObject.AddComponent<FoamTool>();
             view.CleanserTool.foams = foams;
             view.CleanserTool.radius = 1.5f;
-            view.WashTool = Tool(bar, "WashTool", 0, 3).gameObject.AddComponent<FoamCleanTool>();
+            view.WashTool = Tool(bar, "WashTool", 0, 300).gameObject.AddComponent<FoamCleanTool>();
             view.WashTool.foams = foams;
             view.WashTool.radius = 1.5f;
             string[] names = { "TonerTool", "LotionTool", "MaskTool" }, hovers = { "OnTool7WaterHover", "OnTool8LotionHover", "OnTool9FacialHover" };
             string[] tools = { "waterTarget", "lotionTarget", "facialTarget" };
             for (int i = 0; i < 3; i++)
             {
-                var tool = Tool(bar, names[i], 0, 3, tools[i]);
+                var tool = Tool(bar, names[i], 0, 300, tools[i]);
                 Wire(tool.onHover, view, hovers[i]);
                 if (i < 2) Add<Armature>(tool, names[i].Replace("Tool", "Arm"));
                 view.Tools[i] = tool.transform;
             }
             foreach (var hidden in new[] { "WashTool", "TonerTool", "LotionTool", "MaskTool" }) bar.Find(hidden).localScale = Vector3.zero;
-            view.LipstickCheck = MakeUpTool(bar, view, "LipstickTool", 1, "lipStickTarget", "OnTool3LipstickHover", "OnTool3LipstickClick", true);
-            view.EyeshadowCheck = MakeUpTool(bar, view, "EyeshadowTool", -0.5f, "eyeShadowTarget", "OnTool4EyeshadowHover", "OnTool4EyeshadowClick", false);
-            view.MascaraCheck = MakeUpTool(bar, view, "MascaraTool", -2, "eyeLashTarget", "OnTool5MascaraHover", "OnTool5MascaraClick", true);
+            view.LipstickCheck = MakeUpTool(bar, view, "LipstickTool", 100, "lipStickTarget", "OnTool3LipstickHover", "OnTool3LipstickClick", true);
+            view.EyeshadowCheck = MakeUpTool(bar, view, "EyeshadowTool", -50, "eyeShadowTarget", "OnTool4EyeshadowHover", "OnTool4EyeshadowClick", false);
+            view.MascaraCheck = MakeUpTool(bar, view, "MascaraTool", -200, "eyeLashTarget", "OnTool5MascaraHover", "OnTool5MascaraClick", true);
 
             Page(ui, view, "OnChangeLipstick", "OnLipstickConfirmed", 3, true);
             Page(ui, view, "OnChangeEyeshadow", "OnEyeshadowConfirmed", 3, true);
@@ -224,7 +225,7 @@ namespace Play
             if (rub) tool.toolType = CollisionTriggerTool.ToolType.Rub;
             Wire(tool.onHover, view, hover);
             Wire(tool.onClick, view, click);
-            Image(tool, "Display", 0, 0, 1, 1, false);
+            Image(tool, "Display", 0, 0, 100, 100, false);
             var check = tool.GetComponent<UIToolCompleteCheck>();
             check.clickTool = true;
             return check;
@@ -257,43 +258,44 @@ namespace Play
             view.finishStory.enabled = false;
             view.finishStory.transform.localScale = Vector3.zero;
 
-            Wire(Tool(bar, "GlassTool", 0, 4, "glassTarget").onHover, view, "OnTool1GlassHover");
-            Wire(Tool(bar, "PetalTool", 0, 2, "petalTarget").onHover, view, "OnTool2PetalHover");
+            Wire(Tool(bar, "GlassTool", 0, 400, "glassTarget").onHover, view, "OnTool1GlassHover");
+            Wire(Tool(bar, "PetalTool", 0, 200, "petalTarget").onHover, view, "OnTool2PetalHover");
             ClickTool(bar, "MaskTool", 0, view, "OnTool3MaskHover", "OnTool3MaskClick");
-            var towel = Tool(bar, "TowelTool", 0, -2, "towelTarget");
+            var towel = Tool(bar, "TowelTool", 0, -200, "towelTarget");
             towel.toolType = CollisionTriggerTool.ToolType.Rub;
             towel.rubSound = "Sounds/towel";
             Wire(towel.onHover, view, "OnTool4TowelHover");
-            Lock(ClickTool(bar, "NailTool", -4, view, "OnTool5NailHover", "OnTool5NailClick"));
+            Lock(ClickTool(bar, "NailTool", -400, view, "OnTool5NailHover", "OnTool5NailClick"));
 
             Page(ui, view, "OnChangeFish", "OnFishConfirmed", 3);
             Page(ui, view, "OnChangeFlower", "OnFlowerConfirmed", 3);
 
             var mask = Popup<MaskPopup>("MaskPopup");
-            mask.ScissorTool = Tool(mask, "ScissorTool", -7, 2, "packTarget").GetComponent<UIToolCompleteCheck>();
+            mask.ScissorTool = Tool(mask, "ScissorTool", -700, 200, "packTarget").GetComponent<UIToolCompleteCheck>();
             mask.ScissorTool.touchEnable = true;
             Wire(mask.ScissorTool.GetComponent<CollisionTriggerTool>().onHover, mask, "OnScissorHover");
-            mask.FacialTool = Tool(mask, "FacialTool", -7, -2, "faceTarget").GetComponent<UIToolCompleteCheck>();
+            mask.FacialTool = Tool(mask, "FacialTool", -700, -200, "faceTarget").GetComponent<UIToolCompleteCheck>();
             Wire(mask.FacialTool.GetComponent<CollisionTriggerTool>().onHover, mask, "OnFacialHover");
             mask.FacialSlot1 = Slot(mask, "pack", 2, 0);
-            mask.FacialSlot1.transform.localPosition = new Vector3(-2, 2);
-            Target(mask.FacialSlot1, "packTarget", 0, 0);
+            mask.FacialSlot1.transform.localPosition = new Vector3(-200, 200);
+            Target(mask.FacialSlot1, "packTarget", 0, 0, 200);
             mask.FacialSlot2 = Slot(mask, "facial", 3);
-            mask.FacialSlot2.transform.localPosition = new Vector3(3, 0);
-            Target(mask.FacialSlot2, "faceTarget", 0, 0);
-            mask.FacialTouch = TapTouch(mask, "FacialTouch", 3, -3, mask, "OnFacialTouch", false);
+            mask.FacialSlot2.transform.localPosition = new Vector3(300, 0);
+            Target(mask.FacialSlot2, "faceTarget", 0, 0, 200);
+            mask.FacialTouch = TapTouch(mask, "FacialTouch", 300, -300, mask, "OnFacialTouch", false);
             PopupTips(mask, out mask.handClickTip, out mask.handUITip, out mask.doneParticle);
+            mask.handClickTip.localPosition = mask.FacialTouch.transform.localPosition;
             mask.smallParticle = Add<ParticleSystem>(mask, "smallParticle");
 
             var nail = Popup<NailPopup>("NailPopup");
-            var nails = Go(nail, "Nails", -4, -3).transform;
+            var nails = Go(nail, "Nails", -400, -300).transform;
             for (int i = 0; i < 4; i++)
             {
-                var choice = Image(nails, "nail" + i, 2 * i, 0);
+                var choice = Image(nails, "nail" + i, 200 * i, 0);
                 Wire(choice.gameObject.AddComponent<SpriteTouch>().onDown, nail, "OnChangeNail", choice.gameObject);
             }
             nail.NailSlot = Slot(nail, "hand", 4);
-            nail.FinishTouch = TapTouch(nail, "FinishBtn", 6, -3, nail, "OnFinishTouch", false);
+            nail.FinishTouch = TapTouch(nail, "FinishBtn", 600, -300, nail, "OnFinishTouch", false);
         }
 
         /// <summary>A click tool: a click on it opens what it is for; it has no target to drag to.</summary>
@@ -334,7 +336,7 @@ namespace Play
 
             run.MoveTouchGroup = Go(run, "MoveTouchGroup").transform;
             var joystick = Image(run.MoveTouchGroup, "Joystick", -7, -4, 2, 2).gameObject.AddComponent<JoystickController>();
-            var jump = Image(run.MoveTouchGroup, "JumpBtn", 7, -4).gameObject.AddComponent<UITouchScale>();
+            var jump = Image(run.MoveTouchGroup, "JumpBtn", 7, -4, 1.5f, 1.5f).gameObject.AddComponent<UITouchScale>();
             run.Progress = Go(run, "Progress", 0, 5).transform;
             run.Progress.localScale = new Vector3(1, 0, 1);
             run.Bar = Image(run.Progress, "Bar", 0, 0, 4, 0.5f, false);
@@ -342,8 +344,8 @@ namespace Play
             run.Word = Go(run, "Word", 0, 2, 0).transform;
             cat.GameFailPopup = Go(run, "GameFailPopup").transform;
             cat.GameFailPopup.localScale = new Vector3(1, 0, 1);
-            Image(cat.GameFailPopup, "ReplayBtn", -2, 0).gameObject.AddComponent<UITouchScale>();
-            Image(cat.GameFailPopup, "OverBtn", 2, 0).gameObject.AddComponent<UITouchScale>();
+            Image(cat.GameFailPopup, "ReplayBtn", -2, 0, 1.5f, 1.5f).gameObject.AddComponent<UITouchScale>();
+            Image(cat.GameFailPopup, "OverBtn", 2, 0, 1.5f, 1.5f).gameObject.AddComponent<UITouchScale>();
 
             foreach (var (name, type, x) in new[] { ("MoveHint", RemindController.ActionType.Move, -2.5f), ("JumpHint", RemindController.ActionType.Jump, 10f) })
             {
@@ -360,8 +362,8 @@ namespace Play
             NPC(group, "NPC1", 4);
 
             var popup = Popup<GameReplayPopUpController>("GameReplayPopUp", false);
-            Wire(Image(popup, "ReplayBtn", -2, 0).gameObject.AddComponent<SpriteTouch>().onDown, popup, "OnReplayBtnTouch");
-            Wire(Image(popup, "VideoBtn", 2, 0).gameObject.AddComponent<SpriteTouch>().onDown, popup, "OnVideoBtnTouch");
+            Wire(Image(popup, "ReplayBtn", -200, 0).gameObject.AddComponent<SpriteTouch>().onDown, popup, "OnReplayBtnTouch");
+            Wire(Image(popup, "VideoBtn", 200, 0).gameObject.AddComponent<SpriteTouch>().onDown, popup, "OnVideoBtnTouch");
         }
 
         /// <summary>A trapped NPC: its armature with the freed and locked looks, its cloud, and its bobbing tween.</summary>
@@ -386,7 +388,7 @@ namespace Play
             var view = View<Level5.GameViewController>(pm);
             var ui = UI<Level5.GameUIController>(pm);
 
-            Lock(ClickTool(ui.transform.Find("FirstBar"), "FoodTool", 4, view, null, "OnTool1FoodClick"));
+            Lock(ClickTool(ui.transform.Find("FirstBar"), "FoodTool", 400, view, null, "OnTool1FoodClick"));
 
             var mask = Add<SpriteMask>(view.container, "LineMask", 0, -3);
             mask.maskSize = new Rect(-4, -0.5f, 1, 1);
@@ -404,12 +406,12 @@ namespace Play
             var popup = Popup<FoodController>("FoodPopup");
             for (int i = 0; i < 9; i++)
             {
-                Wire(Tool(popup, "food" + i, -6, 4 - i, "plateTarget").onHover, popup, "OnFoodHover");
+                Wire(Tool(popup, "food" + i, -600, 400 - 100 * i, "plateTarget").onHover, popup, "OnFoodHover");
                 popup.transform.Find("food" + i).GetComponent<UIToolCompleteCheck>().touchEnable = true;
-                var plate = Add<DisplaySpriteFrames>(popup, "plate" + i, 4, 4 - i);
+                var plate = Add<DisplaySpriteFrames>(popup, "plate" + i, 400, 400 - 100 * i);
                 Go(plate, "empty");
                 Go(plate, "full").SetActive(false);
-                Target(plate, "plateTarget", 0, 0, 0.8f);
+                Target(plate, "plateTarget", 0, 0, 80);
             }
             PopupTips(popup, out popup.handClickTip, out popup.handUITip, out popup.doneParticle);
         }
@@ -443,16 +445,17 @@ namespace Play
         {
             var ui = Root("GameUI").AddComponent<T>();
             ui.gameObject.AddComponent<Canvas>();
-            Go(ui, "FirstBar", -8.5f, 0);
-            Go(ui, "SecondBar", 0, -5, 0);
-            Lock(Image(ui, "BookBtn", 8.5f, 5));
-            var progress = Add<ProgressIndicator>(ui, "ProgressIndicator", 0, 5);
-            progress.bar = Image(progress, "bar", 0, 0, 4, 0.5f, false);
-            Image(ui, "HandClickTip", 0, 0, 1, 1, false).gameObject.SetActive(false);
-            Image(ui, "HandTip", 0, 0, 1, 1, false).gameObject.SetActive(false);
-            Image(ui, "LeftBlockLayer", -8.5f, 0, 3, 12).gameObject.SetActive(false);
-            Image(ui, "SceneLock", 0, 0, 20, 12).gameObject.SetActive(false);
-            Image(ui, "BlockLayer2", 0, 0, 20, 12).gameObject.SetActive(false);
+            ui.transform.localScale = Vector3.one * 0.01f;
+            Go(ui, "FirstBar", -850, 0);
+            Go(ui, "SecondBar", 0, -500, 0);
+            Lock(Image(ui, "BookBtn", 850, 500));
+            var progress = Add<ProgressIndicator>(ui, "ProgressIndicator", 0, 500);
+            progress.bar = Image(progress, "bar", 0, 0, 400, 50, false);
+            Image(ui, "HandClickTip", 0, 0, 100, 100, false).gameObject.SetActive(false);
+            Image(ui, "HandTip", 0, 0, 100, 100, false).gameObject.SetActive(false);
+            Image(ui, "LeftBlockLayer", -850, 0, 300, 1200).gameObject.SetActive(false);
+            Image(ui, "SceneLock", 0, 0, 2000, 1200).gameObject.SetActive(false);
+            Image(ui, "BlockLayer2", 0, 0, 2000, 1200).gameObject.SetActive(false);
             pm.baseGameUIController = ui;
             return ui;
         }
@@ -475,16 +478,16 @@ namespace Play
             var page = Go(bar, "page" + bar.childCount);
             for (int i = 0; i < choices; i++)
             {
-                var choice = Image(page, "choice" + i, -6 + 2 * i, 0);
+                var choice = Image(page, "choice" + i, -600 + 200 * i, 0);
                 if (swatches)
                 {
-                    Image(choice, "bg", 0, 0, 1.5f, 1.5f, false);
-                    Image(choice, "swatch", 0, 0, 1, 1, false).sprite = Resources.Load<Sprite>("swatch/" + change + i);
+                    Image(choice, "bg", 0, 0, 150, 150, false);
+                    Image(choice, "swatch", 0, 0, 100, 100, false).sprite = Resources.Load<Sprite>("swatch/" + change + i);
                 }
                 Wire(choice.gameObject.AddComponent<SpriteTouch>().onDown, view, change, choice.gameObject);
                 if (i == choices - 1) Lock(choice);
             }
-            var done = Image(page, "confirm", 6, 0).gameObject.AddComponent<SpriteTouch>();
+            var done = Image(page, "confirm", 600, 0).gameObject.AddComponent<SpriteTouch>();
             Wire(done.onDown, ui, "HideSecondBar");
             Wire(done.onDown, view, confirm);
             return page.transform;
@@ -495,17 +498,17 @@ namespace Play
         {
             var root = new GameObject(name);
             Resources.Register("PopUps/" + name, root);
-            ((RectTransform)root.transform).sizeDelta = new Vector2(20, 12);
+            ((RectTransform)root.transform).sizeDelta = new Vector2(2000, 1200);
             root.AddComponent<Image>();
             var popup = root.AddComponent<T>();
-            if (closeButton) Wire(Image(popup, "CloseBtn", 8.5f, 5, 1, 1).gameObject.AddComponent<SpriteTouch>().onDown, popup, "Close");
+            if (closeButton) Wire(Image(popup, "CloseBtn", 850, 500, 100, 100).gameObject.AddComponent<SpriteTouch>().onDown, popup, "Close");
             return popup;
         }
 
         static void PopupTips(Component popup, out RectTransform handClickTip, out RectTransform handUITip, out ParticleSystem doneParticle)
         {
-            handClickTip = (RectTransform)Image(popup, "handClickTip", 0, 0, 1, 1, false).transform;
-            handUITip = (RectTransform)Image(popup, "handUITip", 0, 0, 1, 1, false).transform;
+            handClickTip = (RectTransform)Image(popup, "handClickTip", 0, 0, 100, 100, false).transform;
+            handUITip = (RectTransform)Image(popup, "handUITip", 0, 0, 100, 100, false).transform;
             handClickTip.gameObject.SetActive(false);
             handUITip.gameObject.SetActive(false);
             doneParticle = Add<ParticleSystem>(popup, "doneParticle");
@@ -526,12 +529,12 @@ namespace Play
         {
             var touch = Image(parent, name, x, y).gameObject.AddComponent<SpriteTouch>();
             touch.touchEnable = false;
-            Image(touch, "hand", 0, 0, 1, 1, false).gameObject.SetActive(false);
+            Image(touch, "hand", 0, 0, 100, 100, false).gameObject.SetActive(false);
             Wire(touch.onDown, target, method, withSelf ? touch : null);
             return touch;
         }
 
-        static void Lock(Component item) => Image(item, "Lock", 0.5f, -0.5f, 0.5f, 0.5f, false);
+        static void Lock(Component item) => Image(item, "Lock", 50, -50, 50, 50, false);
 
         static T Story<T>(Component parent, string name, string role, params (string animation, string sound, float seconds)[] lines) where T : LevelStoryBase
         {
@@ -559,7 +562,7 @@ namespace Play
             return target;
         }
 
-        static Image Image(Object parent, string name, float x, float y, float width = 1.5f, float height = 1.5f, bool raycastTarget = true)
+        static Image Image(Object parent, string name, float x, float y, float width = 150, float height = 150, bool raycastTarget = true)
         {
             var image = Add<Image>(parent, name, x, y);
             image.raycastTarget = raycastTarget;

@@ -120,8 +120,9 @@ public class BaseGameUIController : MonoBehaviour
         T popup = BasePopUp.Show<T>(popupName);
         popup.transform.position = from.position;
         popup.transform.localScale = Vector3.zero;
+        popup.isOpened = false;
         popup.transform.DOLocalMove(Vector3.zero, 0.3f);
-        popup.transform.DOScale(1f, 0.3f).SetEase(Ease.OutBack);
+        popup.transform.DOScale(1f, 0.3f).SetEase(Ease.OutBack).OnComplete(() => popup.isOpened = true);
         return popup;
     }
 

@@ -10,6 +10,8 @@ public abstract class BasePopUp : MonoBehaviour
 {
     /// <summary>When set, Start waits until this view has preloaded.</summary>
     protected BaseGameViewController checkViewLoaded;
+    /// <summary>Cleared while the popup grows open; OnShow waits until it has opened.</summary>
+    public bool isOpened = true;
 
     public static T Show<T>(string popupName) where T : BasePopUp
     {
@@ -33,6 +35,10 @@ public abstract class BasePopUp : MonoBehaviour
             OnUnlockContents();
         }
         OnStart();
+        while (!isOpened)
+        {
+            yield return null;
+        }
         OnShow();
     }
 

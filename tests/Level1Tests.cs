@@ -151,6 +151,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void BallPopupFirstHintMovesFromTheTapeToTheBall()
+        {
+            Begin(1, DressedUp);
+            Run("tap GameUI/FirstBar/BallTool", "wait 0.5");
+            Vector3 from = Find(Popup + "ToolGroup/tool1").position, to = Find(Popup + "slots/tape_1/Touch1").position, hand = Find(Popup + "handUITip").position;
+            Assert.True(Find(Popup + "handUITip").gameObject.activeSelf);
+            Assert.NotEqual(from, hand);
+            Assert.Equal(Vector2.Distance(from, to), Vector2.Distance(from, hand) + Vector2.Distance(hand, to), 3);
+        }
+
+        [Fact]
         public void BallPopupClosedEarlyLeavesAClickTool()
         {
             Begin(1, DressedUp);

@@ -55,8 +55,8 @@ namespace Game.Tests
         {
             Begin(2, Hand);
             Assert.Equal(Vector3.one * 100, Find("GameView/Face/bigface").localScale);
-            Assert.Equal(-60f, ((RectTransform)Find("GameUI/btnStore")).anchoredPosition.y);
-            Assert.Equal(-60f, ((RectTransform)Find("GameUI/btnMoregame")).anchoredPosition.y);
+            Assert.Equal(5.4f, Find("GameUI/Top/btnStore").position.y, 3);
+            Assert.Equal(5.4f, Find("GameUI/Top/btnMoregame").position.y, 3);
             Assert.Equal(3, Count("sound UI/RopeSwing"));
             Assert.False(Find("GameUI/HandClickTip").gameObject.activeSelf);
         }
