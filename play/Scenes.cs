@@ -414,6 +414,7 @@ namespace Play
                 Target(plate, "plateTarget", 0, 0, 80);
             }
             PopupTips(popup, out popup.handClickTip, out popup.handUITip, out popup.doneParticle);
+            popup.handUITip.localPosition = popup.transform.Find("food0").localPosition;
         }
 
         #endregion

@@ -155,7 +155,7 @@ public class CatController : MonoBehaviour
             return;
         }        
         MoveDrection.x = joyStick.Coordinates.x;
-        // Gravity accumulates into y every frame, including while grounded. The steady downward
+        // Gravity accumulates into y every frame; landing resets it below. The steady downward
         // Move keeps CharacterController.isGrounded reporting true.
         MoveDrection.y -= Gravity * Time.deltaTime;
         if(MoveDrection.x >= 0.1 && HandTip.activeSelf)
@@ -176,12 +176,13 @@ public class CatController : MonoBehaviour
             GetComponent<CharacterController>().Move(MoveDrection * Speed * Time.deltaTime);
         }
 
-        // Landing re-arms both jumps. If a jump set fallDown, the landing clip is chosen from the
+        // Landing re-arms both jumps and clears the fall speed. If a jump set fallDown, the landing clip is chosen from the
         // stick: at 0.2 or beyond the cat runs, and below that it stands after 0.5 s.
         if (GetComponent<CharacterController>().isGrounded)
         {
             couldJump = true;
             jumpTimes = 0;
+            MoveDrection.y = 0;
             if (fallDown)
             {
                 if (MoveDrection.x >= runValue)

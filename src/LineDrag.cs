@@ -68,7 +68,7 @@ public class LineDrag : MonoBehaviour
         newPosition.z = transform.localPosition.z;
         _touchPrevPos = curTouchPos;
         //check distance
-        float distance = Vector2.Distance(newPosition, finishTransform.localPosition);
+        float distance = Vector2.Distance(_horizontalDrag ? new Vector2(newPosition.x, transform.localPosition.y) : new Vector2(transform.localPosition.x, newPosition.y), finishTransform.localPosition);
         // A step is accepted only when it brings the handle closer than the best distance so far,
         // so dragging backward does nothing. For example, with a best of 2.0, a new distance of
         // 1.8 is kept and 2.1 is ignored.

@@ -80,9 +80,10 @@ public class RunController : MonoBehaviour
         Level4.LevelPageManager.Instance.uiController.HideHandTip();
         Level4.LevelPageManager.Instance.PlayRandomSoundImmediately();
         Progress.DOScaleY(0, 0.5f).SetEase(Ease.InBack);
-        // Following is turned off before the camera is reset to x 0, so Update cannot pull it
-        // back.
+        // Following is turned off and its running tweens killed before the camera is reset to
+        // x 0, so nothing can pull it back.
         cameraFallow = false;
+        Camera.main.transform.DOKill();
         Camera.main.transform.position = new Vector3(0, Camera.main.transform.position.y, Camera.main.transform.position.z);
         Level4.LevelPageManager.Instance.gameViewController.OnAllToolDone();
     }
@@ -160,7 +161,7 @@ public class FoodController : BasePopUp
         base.OnShow();
         handUITip.gameObject.SetActive(true);
         // Loops the hand hint 8 times, then hides it.
-        handUITip.transform.DOLocalMove(handUITip.position + new Vector3(100, -450, 0), 1f).SetRelative().SetLoops(8).OnComplete(() =>
+        handUITip.transform.DOLocalMove(new Vector3(100, -450, 0), 1f).SetRelative().SetLoops(8).OnComplete(() =>
         {
             handUITip.gameObject.SetActive(false);
         });

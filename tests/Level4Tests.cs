@@ -96,6 +96,7 @@ namespace Game.Tests
             Assert.Equal(6, Count("sound bubble_break"));
             Printed("level 4 done");
             Assert.Equal(1, PlayerPrefs.GetInt("level_done_4"));
+            Assert.Equal(0f, Find("MainCamera").position.x);
             Run("joy 1 10", Jump, "joy 1 5");
             Assert.Equal(6, Count("sound bubble_break"));
             Assert.Equal(1, Count("level 4 done"));
@@ -105,7 +106,10 @@ namespace Game.Tests
         [Fact]
         public void FallOpensTheReplayPopupAndReplayPutsTheCatBack()
         {
-            Begin(4, Fallen);
+            Begin(4, ToJumpHint);
+            Run("joy 1 0.6");
+            Assert.InRange(Cat.position.y, -3f, -1.7f);
+            Run("joy 1 0.4", "wait 1");
             Assert.True(Cat.position.y < -10);
             float x = Cat.position.x;
             Printed("sound game_fail");

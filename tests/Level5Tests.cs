@@ -17,6 +17,8 @@ namespace Game.Tests
         {
             Begin(5, "wait 2", "tap GameUI/FirstBar/FoodTool", "wait 1");
             Assert.True(Find(Popup + "handUITip").gameObject.activeSelf);
+            var hand = Find(Popup + "handUITip").localPosition - Find(Popup + "food0").localPosition;
+            Assert.Equal(-4.5f, hand.y / hand.x, 2);
             for (int i = 0; i < 8; i++) Feed(i);
             Assert.Equal(1, Get<DisplaySpriteFrames>(Popup + "plate7").displayIndex);
             Assert.Equal(8, Count("particle quanpingsmall"));

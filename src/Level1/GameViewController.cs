@@ -34,6 +34,7 @@ namespace Level1
         private Slot BallSlot2;
 
         private bool showHandTip = true;
+        private bool _finish = false;
 
         void Awake()
         {
@@ -364,6 +365,10 @@ namespace Level1
         }
         IEnumerator StartFinishStory()
         {
+            if (_finish)
+                yield break;
+
+            _finish = true;
             PlayBgMusicGently("BGM/LV1_story");
             LevelPageManager.Instance.uiController.HideFirstBar();
             baseUIController.HideBookBtn();

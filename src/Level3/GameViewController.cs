@@ -41,6 +41,7 @@ namespace Level3
         /// Lets only the first completed mask enable the fish tap and its hand hint.
         /// </summary>
         private bool needShowGlass = true;
+        private bool _finish = false;
         #endregion
 
         #region public function
@@ -340,7 +341,7 @@ namespace Level3
                 }));
                 nailSlot1.displayIndex = nailIndex;
                 nailSlot2.displayIndex = nailIndex;
-                LevelPageManager.Instance.PlayQuanpingsmallParticleAt(FashTouch.transform.position);
+                LevelPageManager.Instance.PlayQuanpingsmallParticleAt(nailSlot1.transform.position);
                 LevelPageManager.Instance.PlayQuanpingBigParticleAt(bg.position);
             }
         }
@@ -356,6 +357,10 @@ namespace Level3
         /// </summary>
         private IEnumerator StartFinishStory()
         {
+            if (_finish)
+                yield break;
+
+            _finish = true;
             LevelPageManager.Instance.uiController.HideFirstBar();
             baseUIController.HideBookBtn();
             yield return new WaitForSeconds(0.7f);
