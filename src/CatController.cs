@@ -176,8 +176,9 @@ public class CatController : MonoBehaviour
             GetComponent<CharacterController>().Move(MoveDrection * Speed * Time.deltaTime);
         }
 
-        // Landing re-arms both jumps and clears the fall speed. If a jump set fallDown, the landing clip is chosen from the
-        // stick: at 0.2 or beyond the cat runs, and below that it stands after 0.5 s.
+        // Landing re-arms both jumps and clears the fall speed. If a jump set fallDown, the landing
+        // clip is chosen from the stick: at 0.2 or beyond the cat runs, and below that it stands
+        // after 0.5 s.
         if (GetComponent<CharacterController>().isGrounded)
         {
             couldJump = true;
