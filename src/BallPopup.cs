@@ -233,7 +233,7 @@ public class BallPopup : BasePopUp
     /// Called repeatedly while the tool covers its target; each call lowers the target Image's
     /// alpha by delta, and the step completes once alpha reaches 0.3.
     /// </summary>
-    public void HandleEraseImage(CollisionTriggerTool tool, Action doneCallback, float delta = 0.005f, bool destoryCollider = true, bool autoBackPos = true)
+    public void HandleEraseImage(CollisionTriggerTool tool, Action doneCallback, float delta = 0.005f, bool destroyCollider = true, bool autoBackPos = true)
     {
         var currentTarget = tool.currentCollider.transform;
         var arrow = currentTarget.Find("Arrow");
@@ -310,7 +310,7 @@ public class BallPopup : BasePopUp
                     tool.StopSounds();
                     doneCallback();
                 };
-            }, destoryCollider);
+            }, destroyCollider);
             GamePageManager.gamePageInstance.quanpingsmallParticle.transform.position = point;
             GamePageManager.gamePageInstance.quanpingsmallParticle.Play();
             AudioManager.Instance.PlaySoundEffect("UI/shiny", 1);

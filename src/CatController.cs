@@ -27,7 +27,7 @@ public class CatController : MonoBehaviour
     public Transform GameFailPopup;
     private UITouchScale ReplayBtn, OverBtn;
 
-    private Vector2 MoveDrection;
+    private Vector2 MoveDirection;
     private bool fallDown;
     private int jumpTimes;
     private float curDirValue;
@@ -92,7 +92,7 @@ public class CatController : MonoBehaviour
             // from the joystick each frame.
             if (GetComponent<CharacterController>().isGrounded)
             {
-                if (MoveDrection.x >= 0)
+                if (MoveDirection.x >= 0)
                 {
                     PlayAnim("standbyR", true);
                 }
@@ -114,7 +114,7 @@ public class CatController : MonoBehaviour
         // 仅在地面时才切换状态
         if (GetComponent<CharacterController>().isGrounded)
         {
-            MoveDrection.x = dir.x;
+            MoveDirection.x = dir.x;
 
             if (dir.x > 0)
             {
@@ -136,7 +136,7 @@ public class CatController : MonoBehaviour
         // 仅在地面时才切换状态
         if (GetComponent<CharacterController>().isGrounded)
         {
-            if (MoveDrection.x >= 0)
+            if (MoveDirection.x >= 0)
             {
                 PlayAnim("standbyR", true);
             }
@@ -154,26 +154,26 @@ public class CatController : MonoBehaviour
         {
             return;
         }        
-        MoveDrection.x = joyStick.Coordinates.x;
+        MoveDirection.x = joyStick.Coordinates.x;
         // Gravity accumulates into y every frame; landing resets it below. The steady downward
         // Move keeps CharacterController.isGrounded reporting true.
-        MoveDrection.y -= Gravity * Time.deltaTime;
-        if(MoveDrection.x >= 0.1 && HandTip.activeSelf)
+        MoveDirection.y -= Gravity * Time.deltaTime;
+        if(MoveDirection.x >= 0.1 && HandTip.activeSelf)
         {
             HandTip.SetActive(false);
         }
         // Caps upward speed at 5 before it is scaled by Speed.
-        if (MoveDrection.y >= 5f)
+        if (MoveDirection.y >= 5f)
         {
-            MoveDrection.y = 5f;
+            MoveDirection.y = 5f;
         }
         
         // Left of local x -5, Move is called only while the stick pushes right, so the cat's
         // vertical motion also stops there.
-        if (transform.localPosition.x >= -5f || MoveDrection.x > 0)
+        if (transform.localPosition.x >= -5f || MoveDirection.x > 0)
         {
             // Example: with x = 1, Speed 5 and a frame of 0.02 s, the cat moves 0.1 units.
-            GetComponent<CharacterController>().Move(MoveDrection * Speed * Time.deltaTime);
+            GetComponent<CharacterController>().Move(MoveDirection * Speed * Time.deltaTime);
         }
 
         // Landing re-arms both jumps and clears the fall speed. If a jump set fallDown, the landing
@@ -183,20 +183,20 @@ public class CatController : MonoBehaviour
         {
             couldJump = true;
             jumpTimes = 0;
-            MoveDrection.y = 0;
+            MoveDirection.y = 0;
             if (fallDown)
             {
-                if (MoveDrection.x >= runValue)
+                if (MoveDirection.x >= runValue)
                 {
                     PlayAnim("jumpRfalldown", false);
                     PlayAnim("runR", true);
                 }
-                else if (MoveDrection.x >= 0 && MoveDrection.x < runValue)
+                else if (MoveDirection.x >= 0 && MoveDirection.x < runValue)
                 {                    
                     PlayAnim("jumpRfalldown", false);
                     PlayAnim("standbyR", true, 0.5f);
                 }
-                else if (MoveDrection.x >= -runValue && MoveDrection.x < 0)
+                else if (MoveDirection.x >= -runValue && MoveDirection.x < 0)
                 {
                     PlayAnim("jumpLfalldown", false);
                     PlayAnim("standbyL", true, 0.5f);
@@ -236,19 +236,19 @@ public class CatController : MonoBehaviour
             jumpTimes++;
             if (jumpTimes <= 2)
             {
-                MoveDrection.y = 1.7f;
+                MoveDirection.y = 1.7f;
             }
             if (jumpTimes == 1)
             {
                 AudioManager.Instance.PlaySoundEffect("swipe_one", 1f);
-                if (MoveDrection.x >= 0)
+                if (MoveDirection.x >= 0)
                 {
                     fallDown = true;
                     PlayAnim("jumpR1");
                     // The fall pose is queued jumpDelay (0.5 s) after the take-off clip.
                     PlayAnim("jumpRfall", false, jumpDelay);
                 }
-                else if (MoveDrection.x < 0)
+                else if (MoveDirection.x < 0)
                 {
                     fallDown = true;
                     PlayAnim("jumpL1");
@@ -258,13 +258,13 @@ public class CatController : MonoBehaviour
             else if (jumpTimes == 2)
             {
                 AudioManager.Instance.PlaySoundEffect("swipe_two", 1f);
-                if (MoveDrection.x >= 0)
+                if (MoveDirection.x >= 0)
                 {
                     fallDown = true;
                     PlayAnim("jumpR2-1");
                     PlayAnim("jumpRfall", false, jumpDelay);                    
                 }
-                else if (MoveDrection.x < 0)
+                else if (MoveDirection.x < 0)
                 {
                     fallDown = true;
                     PlayAnim("jumpL2-1");
@@ -336,11 +336,11 @@ public class CatController : MonoBehaviour
         {
             transform.localPosition = new Vector3(transform.localPosition.x - 6f, -1.66f, transform.localPosition.z);
             Arrow.SetActive(true);
-            if (MoveDrection.x >= 0)
+            if (MoveDirection.x >= 0)
             {
                 PlayAnim("standbyR", true);
             }
-            else if (MoveDrection.x < 0)
+            else if (MoveDirection.x < 0)
             {
                 PlayAnim("standbyL", true);
             }

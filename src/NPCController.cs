@@ -83,7 +83,7 @@ public class NPCController : MonoBehaviour
         });
         if(SendMessage)
         {
-            runController.SaveSucess();
+            runController.SaveSuccess();
         }
     }
 

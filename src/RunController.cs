@@ -19,9 +19,9 @@ public class RunController : MonoBehaviour
     public Transform Word;
 
     private int totalFinishNum = 6, curFinishNum;
-    private bool cameraFallow = true;
+    private bool cameraFollow = true;
 
-    public bool NeedCameraFallow { get => cameraFallow; set => cameraFallow = value; }
+    public bool NeedCameraFollow { get => cameraFollow; set => cameraFollow = value; }
     // Start is called before the first frame update
 
     private void Awake()
@@ -39,7 +39,7 @@ public class RunController : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        CameraFallow();
+        CameraFollow();
     }
 
     public void GameStart()
@@ -53,17 +53,17 @@ public class RunController : MonoBehaviour
         });
     }
 
-   private void CameraFallow()
+   private void CameraFollow()
     {
         // The camera stays put until the cat's root passes local x -2. Restarting a 0.1 s DOMoveX
         // every frame smooths the follow.
-        if(CatArm.transform.parent.localPosition.x > -2f && cameraFallow)
+        if(CatArm.transform.parent.localPosition.x > -2f && cameraFollow)
         {
             Camera.main.transform.DOMoveX(CatArm.transform.parent.position.x, 0.1f);
         }
     }
 
-    public void SaveSucess()
+    public void SaveSuccess()
     {
         curFinishNum++;
         // Float division. For example, 3 of 6 gives 0.5, whereas integer division would give 0.
@@ -82,7 +82,7 @@ public class RunController : MonoBehaviour
         Progress.DOScaleY(0, 0.5f).SetEase(Ease.InBack);
         // Following is turned off and its running tweens killed before the camera is reset to
         // x 0, so nothing can pull it back.
-        cameraFallow = false;
+        cameraFollow = false;
         Camera.main.transform.DOKill();
         Camera.main.transform.position = new Vector3(0, Camera.main.transform.position.y, Camera.main.transform.position.z);
         Level4.LevelPageManager.Instance.gameViewController.OnAllToolDone();

@@ -237,15 +237,15 @@ namespace Level2
         }
 
         /// <summary>
-        /// cakkBack is invoked without a null check, so callers must always pass one. The mask
+        /// callBack is invoked without a null check, so callers must always pass one. The mask
         /// object is disabled only after the shrink finishes.
         /// </summary>
-        private void HideFace(Action cakkBack)
+        private void HideFace(Action callBack)
         {
             Face.Find("bigface").transform.DOScale(Vector3.zero, 0.5f).OnComplete(() =>
             {
                 Face.Find("Mask").gameObject.SetActive(false);
-                cakkBack();
+                callBack();
             });
         }
 

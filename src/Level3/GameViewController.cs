@@ -26,7 +26,7 @@ namespace Level3
         [Space]
         public LevelStartStory startStory;
         public LevelFinishStory finishStory;
-        private SpriteTouch FashTouch;
+        private SpriteTouch FishTouch;
         private SpriteTouch FacialTouch;
         private Slot fishSlot1;
         private Slot fishSlot2;
@@ -62,7 +62,7 @@ namespace Level3
         /// This runs in Awake so the references are ready before Start attaches listeners.
         /// </summary>
         private void Awake() {
-            FashTouch = mainArmature.transform.Find("fishTouch").GetComponent<SpriteTouch>();
+            FishTouch = mainArmature.transform.Find("fishTouch").GetComponent<SpriteTouch>();
             fishSlot1 = mainArmature.transform.Find("slots/fish_1").GetComponent<Slot>();
             fishSlot2 = mainArmature.transform.Find("slots/fish_2").GetComponent<Slot>();
             waterSlot1 = mainArmature.transform.Find("slots/water_on1").GetComponent<Slot>();
@@ -77,7 +77,7 @@ namespace Level3
 
         protected override void Start() {
             base.Start();
-            FashTouch.onDown.AddListener(OnFishTouch);
+            FishTouch.onDown.AddListener(OnFishTouch);
             FacialTouch.onDown.AddListener(OnFacialTouch);
         }
 
@@ -256,8 +256,8 @@ namespace Level3
                 // Only the first completed mask enables the fish tap.
                 if (needShowGlass)
                 {
-                    FashTouch.touchEnable = true;
-                    LevelPageManager.Instance.uiController.ShowHandClickTip(FashTouch.transform.position);
+                    FishTouch.touchEnable = true;
+                    LevelPageManager.Instance.uiController.ShowHandClickTip(FishTouch.transform.position);
                     needShowGlass = false;
                 }
             }
@@ -269,7 +269,7 @@ namespace Level3
         /// </summary>
         public void OnFishTouch()
         {
-            FashTouch.touchEnable = false;
+            FishTouch.touchEnable = false;
             LevelPageManager.Instance.uiController.HideHandClickTip();
             waterSlot1.displayIndex = 0;
             waterSlot2.displayIndex = 0;
