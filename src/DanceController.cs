@@ -10,7 +10,7 @@ public class DanceController : MonoBehaviour
 
     Transform Miss;
     Image Bar;
-    Transform BtnComplate;
+    Transform BtnTemplate;
     Transform BtnGroup;
     Bone2D.Armature mainArm;
     float curProgress;
@@ -36,7 +36,7 @@ public class DanceController : MonoBehaviour
     {
         Miss = transform.Find("Miss").transform;
         Bar = transform.Find("Progress/bar").GetComponent<Image>();
-        BtnComplate = transform.Find("btn").transform;
+        BtnTemplate = transform.Find("btn").transform;
         mainArm = GameObject.Find("GameView/Container/emma").GetComponent<Bone2D.Armature>();
         BtnGroup = transform.Find("BtnGroup").transform;
     }
@@ -66,7 +66,7 @@ public class DanceController : MonoBehaviour
         var posX = Random.Range(minPosX, maxPosX);
         var posY = Random.Range(minPosY, maxPosY);
 
-        var btn = Instantiate(BtnComplate, BtnGroup);
+        var btn = Instantiate(BtnTemplate, BtnGroup);
 
         btn.localPosition = new Vector3(posX, posY, 0);
         btn.localScale = Vector3.one;

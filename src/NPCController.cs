@@ -15,7 +15,7 @@ public class NPCController : MonoBehaviour
     private ParticleSystem CloudParticle;
     private Slot freeSlot, lockSlot;
     private Transform NPCGroup;
-    private Transform NPCComplete;
+    private Transform NPCTemplate;
     public bool SendMessage = true;
 
     private float distanceX = 1.5f, distanceY = 1.5f; private bool isFinish, createNewNPC = true;
@@ -29,7 +29,7 @@ public class NPCController : MonoBehaviour
         freeSlot = transform.Find("npc/slots/npcfree").GetComponent<Slot>();
         lockSlot = transform.Find("npc/slots/npclock").GetComponent<Slot>();
         NPCGroup = runController.transform.Find("NPCGroup").transform;
-        NPCComplete = NPCGroup.Find("NPC").transform;
+        NPCTemplate = NPCGroup.Find("NPC").transform;
 
         RandomNpc();
     }
@@ -90,10 +90,10 @@ public class NPCController : MonoBehaviour
     public void CreateNewNPC()
     {
         createNewNPC = false;
-        Transform tsfCloud = Instantiate(NPCComplete, NPCGroup);
-        tsfCloud.localPosition = new Vector3(transform.localPosition.x + 20, 0.5f, 0);
-        tsfCloud.gameObject.SetActive(true);
+        Transform tsfNPC = Instantiate(NPCTemplate, NPCGroup);
+        tsfNPC.localPosition = new Vector3(transform.localPosition.x + 20, 0.5f, 0);
+        tsfNPC.gameObject.SetActive(true);
         // Clones of the template report to RunController when freed.
-        tsfCloud.GetComponent<NPCController>().SendMessage = true;
+        tsfNPC.GetComponent<NPCController>().SendMessage = true;
     }
 }
