@@ -145,7 +145,7 @@ public class BallPopup : BasePopUp
             RopeTouch.transform.Find("hand").gameObject.SetActive(true);
             StartCoroutine(DelayCallFunc(0.5f, () =>
             {
-                ShowParticle(ToolGroup.Find("tool2").transform.position);
+                ShowParticle(ToolGroup.Find("tool2").position);
             }));
         }
     }

@@ -34,11 +34,11 @@ public class DanceController : MonoBehaviour
 
     private void Awake()
     {
-        Miss = transform.Find("Miss").transform;
+        Miss = transform.Find("Miss");
         Bar = transform.Find("Progress/bar").GetComponent<Image>();
-        BtnTemplate = transform.Find("btn").transform;
+        BtnTemplate = transform.Find("btn");
         mainArm = GameObject.Find("GameView/Container/emma").GetComponent<Bone2D.Armature>();
-        BtnGroup = transform.Find("BtnGroup").transform;
+        BtnGroup = transform.Find("BtnGroup");
     }
 
     // Start is called before the first frame update
@@ -76,7 +76,7 @@ public class DanceController : MonoBehaviour
         btn.GetComponentInChildren<Image>().sprite = Resources.Load<Sprite>(string.Format("button/button_{0}", curArmIndex + 2));
 
         btn.gameObject.SetActive(true);
-        ParticleSystem part = btn.transform.GetComponentInChildren<ParticleSystem>();
+        ParticleSystem part = btn.GetComponentInChildren<ParticleSystem>();
         part.Play();
 
         // The tap hint shows only at the lowest level, including after misses drop back there.
@@ -101,7 +101,7 @@ public class DanceController : MonoBehaviour
             Level1.LevelPageManager.Instance.uiController.HideHandClickTip();
             // Touch is turned off before the shrink so a tap during it can't also count as a hit.
             btn.GetComponentInChildren<SpriteTouch>().touchEnable = false;
-            btn.transform.DOScale(Vector3.zero, 0.2f).OnComplete(() =>
+            btn.DOScale(Vector3.zero, 0.2f).OnComplete(() =>
             {
                 //逻辑失败
                 BtnEndEvent(btn, false);
@@ -161,9 +161,9 @@ public class DanceController : MonoBehaviour
             Bar.transform.DOScaleX(0, 0.3f).SetLoops(2, LoopType.Yoyo);
             // After a miss the next button comes about 1.5 s later: 0.5 s pop in, 0.5 s wait, 0.5
             // s pop out.
-            Miss.transform.DOScale(Vector3.one, 0.5f).SetEase(Ease.OutBack).OnComplete(() =>
+            Miss.DOScale(Vector3.one, 0.5f).SetEase(Ease.OutBack).OnComplete(() =>
             {
-                Miss.transform.DOScale(Vector3.zero, 0.5f).SetEase(Ease.InBack).SetDelay(0.5f).OnComplete(() =>
+                Miss.DOScale(Vector3.zero, 0.5f).SetEase(Ease.InBack).SetDelay(0.5f).OnComplete(() =>
                 {
                     ShowBtn();
                 });
@@ -214,7 +214,7 @@ public class DanceController : MonoBehaviour
             return;
         }
         currentShakeTarget = target;
-        Vector3 baseScale = target.localScale; ;
+        Vector3 baseScale = target.localScale;
         Sequence mySequence = DOTween.Sequence();
         if (baseScale.x * baseScale.y > 0)
         {

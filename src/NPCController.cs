@@ -28,8 +28,8 @@ public class NPCController : MonoBehaviour
         CloudParticle = transform.Find("cloud").GetComponent<ParticleSystem>();
         freeSlot = transform.Find("npc/slots/npcfree").GetComponent<Slot>();
         lockSlot = transform.Find("npc/slots/npclock").GetComponent<Slot>();
-        NPCGroup = runController.transform.Find("NPCGroup").transform;
-        NPCTemplate = NPCGroup.Find("NPC").transform;
+        NPCGroup = runController.transform.Find("NPCGroup");
+        NPCTemplate = NPCGroup.Find("NPC");
 
         RandomNpc();
     }

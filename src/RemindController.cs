@@ -28,7 +28,7 @@ public class RemindController : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        runController = runController = RunController.Instance;
+        runController = RunController.Instance;
         catTrans = runController.CatArm.transform;
     }
 

@@ -67,7 +67,7 @@ public class RunController : MonoBehaviour
     {
         curFinishNum++;
         // Float division. For example, 3 of 6 gives 0.5, whereas integer division would give 0.
-        Bar.fillAmount = (float)curFinishNum / (float)totalFinishNum;
+        Bar.fillAmount = (float)curFinishNum / totalFinishNum;
         if(curFinishNum >= totalFinishNum)
         {
             GameOver();
@@ -161,7 +161,7 @@ public class FoodController : BasePopUp
         base.OnShow();
         handUITip.gameObject.SetActive(true);
         // Loops the hand hint 8 times, then hides it.
-        handUITip.transform.DOLocalMove(new Vector3(100, -450, 0), 1f).SetRelative().SetLoops(8).OnComplete(() =>
+        handUITip.DOLocalMove(new Vector3(100, -450, 0), 1f).SetRelative().SetLoops(8).OnComplete(() =>
         {
             handUITip.gameObject.SetActive(false);
         });

@@ -34,8 +34,7 @@ namespace Level1
             // gives 1. It only works for single-digit levels.
             string currentLevelName = System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Namespace;
             Debug.Log("currentLevelName: " + currentLevelName);
-            int index = int.Parse(currentLevelName.Substring(currentLevelName.Length - 1, 1));
-            return index;
+            return int.Parse(currentLevelName.Substring(currentLevelName.Length - 1, 1));
         }
 
         protected override void OnLoadingRemoved()

@@ -233,7 +233,7 @@ namespace Level2
             Face.Find("Mask").gameObject.SetActive(true);
             // Grows the close-up face from its current scale to 100 in 0.5s. HideFace shrinks it
             // back to zero.
-            Face.Find("bigface").transform.DOScale(Vector3.one * 100, 0.5f);
+            Face.Find("bigface").DOScale(Vector3.one * 100, 0.5f);
         }
 
         /// <summary>
@@ -242,7 +242,7 @@ namespace Level2
         /// </summary>
         private void HideFace(Action callBack)
         {
-            Face.Find("bigface").transform.DOScale(Vector3.zero, 0.5f).OnComplete(() =>
+            Face.Find("bigface").DOScale(Vector3.zero, 0.5f).OnComplete(() =>
             {
                 Face.Find("Mask").gameObject.SetActive(false);
                 callBack();
@@ -772,7 +772,7 @@ namespace Level2
 
             baseUIController.HideBookBtn();
             // Scaling the container to zero hides the whole scene behind the finish story.
-            container.transform.localScale = Vector3.zero;
+            container.localScale = Vector3.zero;
             this.finishStory.enabled = true;
             this.finishStory.transform.localScale = Vector3.one;
 

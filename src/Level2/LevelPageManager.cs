@@ -44,9 +44,7 @@ namespace Level2 {
             // non-digit throws FormatException.
             var currentLevelName = System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Namespace;
             Debug.Log("currentLevelName: " + currentLevelName);
-            var currentLevelIndex = int.Parse(currentLevelName.Substring(currentLevelName.Length - 1, 1)
-                                             );
-            return currentLevelIndex;
+            return int.Parse(currentLevelName.Substring(currentLevelName.Length - 1, 1));
         }
 
         protected override void OnLoadingRemoved() {
